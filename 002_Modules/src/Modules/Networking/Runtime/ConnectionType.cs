@@ -1,0 +1,10 @@
+namespace ValroBex.Core.Networking
+{
+    public enum ConnectionType
+    {
+        Unknown,
+        NotReacheable,
+        Wifi,
+        Mobilenet
+    }
+}

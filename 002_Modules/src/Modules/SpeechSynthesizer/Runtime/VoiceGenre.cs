@@ -1,0 +1,8 @@
+namespace ValroBex.Core.SpeechSynthesizer
+{
+    public enum VoiceGenre
+    {
+        Male,
+        Female
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Specialized;
+using System.Threading.Tasks;
+using ValroBex.Core.MutiLanguage;
+using ValroBex.Core.Networking;
+using Newtonsoft.Json.Linq;
+using ValroBex.Core.Extensions;
+
+namespace ValroBex.Core.ChatBot
+{
+    /// <summary>
+    /// Encapsulates an API reference by providing all the server endpoints with a simple interface.
+    /// </summary>
+    public class ChatBotAnalyzer
+    {
+        private const string BASE_URL = "https://api.chatbot-service.example/v1/vr/chatbot/";
+        private const string END_POINT_START = "start";
+        private const string END_POINT_ANALYZE = "analyze";
+
+        public int BotID = -1;
+        public Language MotherLanguage  = Language.ENGLISH_GB;
+        public Language TargetLanguage = Language.ENGLISH_GB;
+        public float TimeoutSeconds = 7;
+
+        private HttpWebClient _httpWebClient;
+
+        public ChatBotAnalyzer()
+        {
+            _httpWebClient = new HttpWebClient(){Timeout = (int) (TimeoutSeconds * 1000)};
+        }
+
+        private string _requestURLStart => BASE_URL + END_POINT_START;
+        private string _requestURLAnalyze => BASE_URL + END_POINT_ANALYZE;
+
+        /// <summary>
+        /// Posts an async HTTP Request to the specific URL and returns it for processing.
+        /// </summary>
+        public async Task<ChatBotResponse> StartChatBotAsyncTask()
+        {
+            var headers = new NameValueCollection
+            {
+                {"bot_id", $"{this.BotID}"},
+                {"mother_lang", $"{(int) this.MotherLanguage}"},
+                {"target_lang", $"{(int) this.TargetLanguage}"}
+            };
+
+            var response = await MakeRequestAsync(_requestURLStart, headers);
+
+            return response;
+        }
+
+        public async Task<ChatBotResponse> AnalyzeInputAsyncTask(string input, int itemIndex)
+        {
+            var headers = new NameValueCollection
+            {
+                {"bot_id", $"{this.BotID}"},
+                {"item_index", $"{itemIndex}"},
+                {"mother_lang", $"{(int) this.MotherLanguage}"},
+                {"target_lang", $"{(int) this.TargetLanguage}"},
+                {"user_input", input}
+            };
+
+            var response = await MakeRequestAsync(_requestURLAnalyze, headers);
+
+            return response;
+        }
+
+        /// <summary>
+        /// Posts an async HTTP Request to the specific URL and returns it for processing.
+        /// </summary>
+        private async Task<ChatBotResponse> MakeRequestAsync(string url, NameValueCollection headers)
+        {
+            CheckRequestHeaders();
+
+            ChatBotResponse response;
+
+            try
+            {
+                await ConnectionChecker.CheckConnectionTask();
+
+                var responseText = await _httpWebClient.PostAsyncTask(url, headers);
+                response = await DeserializeResponse(responseText);
+            }
+            catch (TaskCanceledException)
+            {
+                var jsonObject = new JObject();
+
+                response = new ChatBotResponse(jsonObject, true);
+            }
+            catch (Exception)
+            {
+                response = await MakeRequestAsync(url, headers);
+            }
+
+            return response;
+        }
+
+        private void CheckRequestHeaders()
+        {
+            if (MotherLanguage == Language.NONE)
+                throw new ArgumentException("Mother language is NONE");
+
+            if (TargetLanguage == Language.NONE)
+                throw new ArgumentException("Target language is NONE");
+        }
+
+        private Task<ChatBotResponse> DeserializeResponse(string responseText)
+        {
+            return Task.Run(() =>
+            {
+                var jsonObject = JObject.Parse(responseText);
+                ChatBotResponse responseObject = null;
+
+                if (jsonObject["success"] != null)
+                {
+                    responseObject = new ChatBotResponse(jsonObject["success"], false);
+                }
+                else
+                {
+                    responseObject = new ChatBotResponse(jsonObject["fallback"], true);
+                }
+
+                return responseObject;
+            });
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using ValroBex.Core.Android.Helpers;
+using ValroBex.Core.Lesson;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using U3D.Threading.Tasks;
+using UnityEngine;
+
+namespace ValroBex.BelviFen.Analytics.Android
+{
+    public sealed class AndroidAnalytics : ValroBex.BelviFen.Analytics.Analytics
+    {
+
+        private Lazy<AndroidJavaObject> _lazyAndroidObject = new Lazy<AndroidJavaObject>(AndroidHelper.GetCurrentActivity);
+
+        private AndroidJavaObject _androidObject
+        {
+            get => _lazyAndroidObject.Value;
+        }
+
+        public AndroidAnalytics()
+        {
+            int sourceId = _androidObject.Get<int>("sourceID");
+            SourceId = (ARSources)sourceId;
+        }
+
+        public override void SendAnalyticsMessage(AnalyticsType type, JObject analyticsPayload)
+        {
+            base.SendAnalyticsMessage(type, analyticsPayload);
+            _androidObject.Call("sendAnalyticsMessage",(int)type, analyticsPayload.ToString(Formatting.None));
+        }
+
+        public override void SendLessonCompleteMessage(int lessonId, LessonType lessonType, int version, JObject analyticsPayload)
+        {
+            base.SendLessonCompleteMessage(lessonId, lessonType, version, analyticsPayload);
+            string unitType = string.Empty;
+
+            switch (lessonType)
+            {
+                case LessonType.LESSON:
+                    unitType = "lesson";
+                    break;
+
+                case LessonType.SENTENCES_BOT:
+                    unitType = "bot";
+                    break;
+            }
+
+            _androidObject.Call("sendCompleteMessage", unitType, lessonId, version, analyticsPayload.ToString(Formatting.None));
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ValroBex.Core
+{
+    public interface IDebuggable
+    {
+        string ToString();
+        string ToString(int identetionLevel, bool newLineBetweenLines);
+    }
+}

@@ -1,0 +1,8 @@
+namespace ValroBex.Core.Lesson
+{
+    public enum LessonType
+    {
+        Learning,
+        ChatBot
+    }
+}

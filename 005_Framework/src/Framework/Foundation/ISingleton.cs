@@ -1,0 +1,7 @@
+namespace ValroBex.Foundation
+{
+    public interface ISingleton
+    {
+        bool IsPersistentThroughScenes { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ValroBex.Foundation
+{
+    public enum PlatformType
+    {
+        iOS,
+        Android,
+        Windows,
+        macOS
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using UnityEngine;
+namespace RootMotion.FinalIK
+{
+	[System.Serializable]
+	public enum FullBodyBipedChain
+	{
+		LeftArm,
+		RightArm,
+		LeftLeg,
+		RightLeg
+	}
+
+	[System.Serializable]
+	public enum FullBodyBipedEffector
+	{
+		Body,
+		LeftShoulder,
+		RightShoulder,
+		LeftThigh,
+		RightThigh,
+		LeftHand,
+		RightHand,
+		LeftFoot,
+		RightFoot
+	}
+}

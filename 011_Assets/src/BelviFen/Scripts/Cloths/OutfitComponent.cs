@@ -1,0 +1,9 @@
+using ValroBex.Core;
+
+namespace ValroBex.BelviFen.Cloths
+{
+    public class OutfitComponent : BaseMonoBehaviour
+    {
+        
+    }
+}

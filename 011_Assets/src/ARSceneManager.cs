@@ -2,13 +2,11 @@ using ValroBex.AR.Platform;
 using ValroBex.Core;
 using ValroBex.Core.Audio;
 using ValroBex.Core.InputSystem.InputModule;
-using ValroBex.Core.ObjectManagement.Attributes;
-using ValroBex.Core.ObjectManagement.Attributes.Events;
 using ValroBex.Core.SceneManager;
-using ValroBex.Core.SceneManager.Components;
 using ValroBex.InputSystem.InputModule.AR;
 using UnityEngine;
 using Debug = System.Diagnostics.Debug;
+using ValroBex.Foundation;
 
 namespace ValroBex.AR.SceneManager
 {

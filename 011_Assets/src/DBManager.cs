@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using Mono.Data.Sqlite;
 using UnityEngine;
+using ValroBex.Foundation;
 
 namespace ValroBex.Objects
 {

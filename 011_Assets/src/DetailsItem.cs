@@ -1,29 +1,22 @@
 using System;
-using ValroBex.Animations.Animations.Custom;
 using ValroBex.Core;
 using ValroBex.Core.Audio;
 using ValroBex.Core.Factory;
 using ValroBex.Core.InputSystem.Components.UI;
 using ValroBex.Core.InputSystem.Components.WorldObjects;
-using ValroBex.Core.InputSystem.Components.WorldObjects.AR;
 using ValroBex.Core.InputSystem.InputModule;
-using ValroBex.Core.ObjectManagement.Attributes;
-using ValroBex.Core.ObjectManagement.Attributes.Events;
-using ValroBex.Core.Rendering.Camera;
 using ValroBex.Core.SceneManager;
-using ValroBex.Core.SceneManager.Components;
 using ValroBex.Foundation;
 using ValroBex.InputSystem.Components.WorldObjects.AR;
 using ValroBex.BelviFen.UI;
 using ValroBex.SpawnObjects;
 using ValroBex.SpeechSynthesizing;
 using ValroBex.UI;
-using GoogleARCore.Examples.HelloAR;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using Sirenix.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
+using MutiLanguage = ValroBex.Core.MutiLanguage;
 
 namespace ValroBex.Objects
 {
@@ -95,14 +88,14 @@ namespace ValroBex.Objects
         {
             _nameLabelObject.TargetLabel.Text = text;
             if (UserSettingsHelper.TargetLanguage != MutiLanguage.Language.Russian && 
-                UserSettingsHelper.TargetLanguage != MutiLanguage.Language.English)
+                UserSettingsHelper.TargetLanguage != MutiLanguage.Language.BritishEnglish)
             {
                     if (text.IsNullOrWhitespace() == false)
                 {
                     var synthesizer = new NuanceSpeechSynthesizer("YOUR_NUANCE_APP_ID",
                         "YOUR_NUANCE_APP_KEY");
             
-                    synthesizer.Synthesize(_nameLabelObject.TargetLabel.Text, UserSettingsHelper.TargetLanguage).OnCompleted += (clip) => { AudioClip = clip; };
+                    synthesizer.Synthesize(_nameLabelObject.TargetLabel.Text, (Language)UserSettingsHelper.TargetLanguage).OnCompleted += (clip) => { AudioClip = clip; };
                 }
             }
         }

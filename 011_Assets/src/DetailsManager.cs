@@ -1,19 +1,13 @@
 using System;
 using System.Collections.Generic;
-using ValroBex.Animations.Animations.Custom;
 using ValroBex.Core;
 using ValroBex.Core.Audio;
 using ValroBex.Core.Factory;
 using ValroBex.Core.InputSystem.Components.UI;
 using ValroBex.Core.InputSystem.Components.WorldObjects;
-using ValroBex.Core.InputSystem.Components.WorldObjects.AR;
 using ValroBex.Core.InputSystem.InputModule;
 using ValroBex.Core.Localization;
-using ValroBex.Core.ObjectManagement.Attributes;
-using ValroBex.Core.ObjectManagement.Attributes.Events;
-using ValroBex.Core.Rendering.Camera;
 using ValroBex.Core.SceneManager;
-using ValroBex.Core.SceneManager.Components;
 using ValroBex.Foundation;
 using ValroBex.InputSystem.Components.WorldObjects.AR;
 using ValroBex.BelviFen.UI;
@@ -21,11 +15,11 @@ using ValroBex.SpawnObjects;
 using ValroBex.SpeechSynthesizing;
 using ValroBex.UI;
 using ValroBex.VoiceRecorder;
-using GoogleARCore.Examples.HelloAR;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
+using TimingHandler = ValroBex.Core.TimingHandler;
+using MutiLanguage = ValroBex.Core.MutiLanguage;
 
 namespace ValroBex.Objects
 {
@@ -63,7 +57,7 @@ namespace ValroBex.Objects
             for (var i = 0; i < DetailsItems.Length; i++)
             {
                 if (UserSettingsHelper.TargetLanguage == MutiLanguage.Language.Russian ||
-                   UserSettingsHelper.TargetLanguage == MutiLanguage.Language.English)
+                   UserSettingsHelper.TargetLanguage == MutiLanguage.Language.BritishEnglish)
                 {
                     DetailsItems[i].SetTargetLabelText(DetailsItems[i].Text);
                 }
@@ -74,7 +68,7 @@ namespace ValroBex.Objects
                 }
 
                 if (UserSettingsHelper.MotherLanguage == MutiLanguage.Language.Russian ||
-                   UserSettingsHelper.MotherLanguage == MutiLanguage.Language.English)
+                   UserSettingsHelper.MotherLanguage == MutiLanguage.Language.BritishEnglish)
                 {
                     DetailsItems[i].SetMotherLabelText(DetailsItems[i].Text);
                 }

@@ -1,13 +1,7 @@
-using ValroBex.Animations.Animations.Custom;
 using ValroBex.Core.InputSystem.Components.UI;
-using ValroBex.Core.Objects;
-using ValroBex.Core.ObjectManagement.Attributes;
-using ValroBex.Core.ObjectManagement.Attributes.Events;
 using ValroBex.InputSystem.Components.WorldObjects.AR;
-using GoogleARCore.Examples.HelloAR;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace ValroBex.SpawnObjects

@@ -1,12 +1,10 @@
 using System;
 using System.IO;
-using ValroBex.Core.Attributes;
-using ValroBex.Core.ObjectManagement.Attributes;
-using ValroBex.Core.ObjectManagement.Attributes.Events;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
+using ValroBex.Foundation;
 
 namespace ValroBex.Networking
 {

@@ -1,4 +1,5 @@
 using System;
+using ValroBex.Foundation;
 
 namespace ValroBex.Recording
 {

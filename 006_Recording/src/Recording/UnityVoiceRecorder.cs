@@ -28,12 +28,12 @@ namespace ValroBex.Recording
             _framesAnalyzePassed = 0;
             _alwaysRecordingAudioClip = null;
             _alwaysRecordingAudioClip = Microphone.Start(Microphone.devices[0], true, 1, 8000);
-            AutoMonoSingleton<UnityUpdaterManager>.Instance.OnUpdate += HandleOnUpdate;
+            ValroBex.Foundation.AutoMonoSingleton<UnityUpdaterManager>.Instance.OnUpdate += HandleOnUpdate;
         }
 
         protected override void StopVoiceRecorder()
         {
-            AutoMonoSingleton<UnityUpdaterManager>.Instance.OnUpdate -= HandleOnUpdate;
+            ValroBex.Foundation.AutoMonoSingleton<UnityUpdaterManager>.Instance.OnUpdate -= HandleOnUpdate;
             Microphone.End(Microphone.devices[0]);
         }
 

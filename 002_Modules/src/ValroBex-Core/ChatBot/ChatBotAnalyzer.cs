@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using ValroBex.Core.MutiLanguage;
 using ValroBex.Core.Networking;
 using Newtonsoft.Json.Linq;
-using ValroBex.Core.Extensions;
 
 namespace ValroBex.Core.ChatBot
 {
@@ -18,8 +17,8 @@ namespace ValroBex.Core.ChatBot
         private const string END_POINT_ANALYZE = "analyze";
 
         public int BotID = -1;
-        public Language MotherLanguage  = Language.ENGLISH_GB;
-        public Language TargetLanguage = Language.ENGLISH_GB;
+        public Language MotherLanguage  = Language.BritishEnglish;
+        public Language TargetLanguage = Language.BritishEnglish;
         public float TimeoutSeconds = 7;
 
         private HttpWebClient _httpWebClient;
@@ -97,10 +96,10 @@ namespace ValroBex.Core.ChatBot
 
         private void CheckRequestHeaders()
         {
-            if (MotherLanguage == Language.NONE)
+            if (MotherLanguage == Language.None)
                 throw new ArgumentException("Mother language is NONE");
 
-            if (TargetLanguage == Language.NONE)
+            if (TargetLanguage == Language.None)
                 throw new ArgumentException("Target language is NONE");
         }
 

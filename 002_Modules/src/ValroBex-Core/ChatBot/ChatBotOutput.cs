@@ -1,5 +1,4 @@
 using System;
-using ValroBex.Core.Extensions;
 using Newtonsoft.Json.Linq;
 
 namespace ValroBex.Core.ChatBot

@@ -1,5 +1,5 @@
 using System;
-using ValroBex.Core.Extensions;
+using ValroBex.Foundation.Extensions;
 using Newtonsoft.Json.Linq;
 
 namespace ValroBex.Core.ChatBot

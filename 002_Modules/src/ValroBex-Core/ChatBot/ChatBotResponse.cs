@@ -1,4 +1,4 @@
-using ValroBex.Core.Extensions;
+using ValroBex.Foundation.Extensions;
 using Newtonsoft.Json.Linq;
 
 namespace ValroBex.Core.ChatBot

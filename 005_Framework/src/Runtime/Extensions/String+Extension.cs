@@ -1,6 +1,7 @@
 namespace ValroBex.Foundation.Extensions
 {
     using System;
+    using UnityEngine;
 
     public static class StringExtension
     {
@@ -13,6 +14,15 @@ namespace ValroBex.Foundation.Extensions
             return value[0].ToString()
                        .ToUpper() +
                    value.Substring(1);
+        }
+
+        /// <summary>
+        /// The color of an hexadecimal RRGGBB or RRGGBBAA string (a leading # is allowed).
+        /// </summary>
+        public static Color ColorHEX(this string hexValue)
+        {
+            var value = Convert.ToUInt32(hexValue.TrimStart('#').PadRight(8, 'F'), 16);
+            return new Color(((value >> 24) & 0xFF) / 255f, ((value >> 16) & 0xFF) / 255f, ((value >> 8) & 0xFF) / 255f, (value & 0xFF) / 255f);
         }
 
         public static bool IsEmpty(this string someString)

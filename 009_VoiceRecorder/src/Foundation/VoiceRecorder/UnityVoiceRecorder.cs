@@ -24,12 +24,12 @@ namespace ValroBex.VoiceRecorder
             _framesAnalyzePassed = 0;
             _alwaysRecordingAudioClip = null;
             _alwaysRecordingAudioClip = Microphone.Start(Microphone.devices[0], true, 1, 16000); //always recording
-            AutoMonoSingleton<UnityUpdaterManager>.Instance.OnUpdate += HandleOnUpdate;
+            ValroBex.Foundation.AutoMonoSingleton<UnityUpdaterManager>.Instance.OnUpdate += HandleOnUpdate;
         }
         
         public void StopRecording()
         {
-            AutoMonoSingleton<UnityUpdaterManager>.Instance.OnUpdate -= HandleOnUpdate;
+            ValroBex.Foundation.AutoMonoSingleton<UnityUpdaterManager>.Instance.OnUpdate -= HandleOnUpdate;
             Microphone.End(Microphone.devices[0]);
         }
 

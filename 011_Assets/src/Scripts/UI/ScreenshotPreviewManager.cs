@@ -4,6 +4,7 @@ using ValroBex.Core.InputSystem.Components.UI;
 using ValroBex.Core.InputSystem.Components.UI.Selectables;
 using UnityEngine;
 using ValroBex.Core.Permissions;
+using ValroBex.Foundation;
 
 namespace ValroBex.AR.UI
 {
@@ -92,10 +93,10 @@ namespace ValroBex.AR.UI
             SaveButton.OnClickInteractable.AddListener((IInteractable button) =>
             {
                 DebugHelper.Log("SAve pressed");
-                if(!PermissionHelper.IsPermissionGranted(PermissionType.Storage))
+                if(!PermissionHelper.IsPermissionGranted(PermissionType.WriteExternalStorage))
                 {
                     DebugHelper.Log("No permission");
-                    PermissionHelper.RequestPermission(PermissionType.Storage, (isGranted) =>
+                    PermissionHelper.RequestPermission(PermissionType.WriteExternalStorage, (isGranted) =>
                     {
                         DebugHelper.Log("permission requested");
                         if(isGranted)

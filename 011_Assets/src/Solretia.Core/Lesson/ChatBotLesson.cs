@@ -1,5 +1,5 @@
 using ValroBex.Core.ChatBot;
-using ValroBex.Core.Extensions;
+using ValroBex.Foundation.Extensions;
 using ValroBex.Core.Lesson;
 using ValroBex.Core.Models.Output;
 using ValroBex.Core.MutiLanguage;
@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 using System.Threading.Tasks;
+using DebugHelper = ValroBex.Foundation.DebugHelper;
 
 namespace ValroBex.BelviFen.Lesson
 {

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 
 using ValroBex.Core.Networking;
+using ValroBex.Foundation;
 
 namespace ValroBex.Core.Audio
 {

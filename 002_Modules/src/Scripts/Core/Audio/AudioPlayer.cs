@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using ValroBex.Core.Models.Output;
 using ValroBex.Foundation.Extensions;
 using UnityEngine;
+using ValroBex.Foundation;
 
 namespace ValroBex.Core.Audio
 {

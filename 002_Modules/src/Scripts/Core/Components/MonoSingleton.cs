@@ -1,5 +1,6 @@
 using System;
 using Sirenix.OdinInspector;
+using ValroBex.Foundation;
 
 namespace ValroBex.Core
 {

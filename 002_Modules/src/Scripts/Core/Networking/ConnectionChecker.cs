@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Timers;
 using UnityEngine;
+using ValroBex.Foundation;
 
 namespace ValroBex.Core.Networking
 {

@@ -1,7 +1,7 @@
 using System.Collections.Specialized;
 using System.Net;
 using System.Threading.Tasks;
-using ValroBex.Core.Extensions;
+using ValroBex.Foundation.Extensions;
 
 namespace ValroBex.Core.Networking
 {

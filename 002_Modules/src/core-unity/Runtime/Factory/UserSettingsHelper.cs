@@ -1,7 +1,6 @@
 using System;
 using ValroBex.Core.Android;
 using ValroBex.Core.MutiLanguage;
-using UnityEngine.Assertions;
 
 namespace ValroBex.Core.Factory
 {

@@ -28,11 +28,11 @@ namespace ValroBex.Core.Android
             string type = string.Empty;
             switch (lessonType)
             {
-                case LessonType.LESSON:
+                case LessonType.Learning:
                     type = "lesson";
                     break;
 
-                case LessonType.SENTENCES_BOT:
+                case LessonType.ChatBot:
                     type = "bot";
                     break;
             }

@@ -1,6 +1,7 @@
 using System;
 using ValroBex.Core;
 using ValroBex.Core.Lesson;
+using ValroBex.Foundation;
 
 namespace ValroBex.Core
 {

@@ -1,9 +1,8 @@
 using ValroBex.AR.UI;
-using ValroBex.AR.Emotions;
 using ValroBex.AR.Effects;
 using ValroBex.Core;
 using ValroBex.Core.Audio;
-using ValroBex.Core.Extensions;
+using ValroBex.Foundation.Extensions;
 using ValroBex.Core.Models.Output;
 using ValroBex.InputSystem.Components.WorldObjects.AR;
 using ValroBex.BelviFen.Cloths;
@@ -14,7 +13,7 @@ using System.Linq;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.AI;
+using DebugHelper = ValroBex.Foundation.DebugHelper;
 
 namespace ValroBex.AR.Character
 {

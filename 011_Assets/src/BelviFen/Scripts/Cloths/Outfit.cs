@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using ValroBex.Core;
-using ValroBex.Core.Extensions;
-using ValroBex.Core.InspectorExtensions;
-using ValroBex.Core.Models;
 using ValroBex.Foundation;
-using ValroBex.InputSystem.Components.UI;
-using ValroBex.Solretia.Location;
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

@@ -4,6 +4,7 @@ using ValroBex.Core.Managers;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
+using ValroBex.Foundation;
 
 namespace ValroBex.Core.SceneManager
 {

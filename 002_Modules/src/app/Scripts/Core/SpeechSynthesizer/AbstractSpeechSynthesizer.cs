@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Security;
 using UnityEngine;
 using UnityEngine.Networking;
+using ValroBex.Foundation;
 
 namespace ValroBex.Core.SpeechSynthesizer
 {

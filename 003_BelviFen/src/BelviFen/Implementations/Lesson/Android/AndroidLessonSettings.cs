@@ -16,13 +16,13 @@ namespace ValroBex.Core.Lesson.Base.Android
                 switch (_androidObject.Get<string>("learningUnitType"))
                 {
                     case "lesson":
-                        return LessonType.LESSON;
+                        return LessonType.Learning;
 
                     case "bot":
-                        return LessonType.SENTENCES_BOT;
+                        return LessonType.ChatBot;
 
                     default:
-                        return LessonType.LESSON;
+                        return LessonType.Learning;
                 }
             }
         }

@@ -6,6 +6,7 @@ using UnityEngine;
 using U3D.Threading;
 using U3D.Threading.Tasks;
 using ValroBex.Core.Android.Helpers;
+using Error = ValroBex.Foundation.Error;
 
 namespace ValroBex.Core.SpeechRecognition.Android
 {

@@ -3,6 +3,7 @@ using ValroBex.Core.MutiLanguage;
 using ValroBex.Core.SpeechRecognition.Base;
 using System;
 using UnityEngine;
+using Error = ValroBex.Foundation.Error;
 
 namespace ValroBex.Core.SpeechRecognition.Android
 {

@@ -2,6 +2,7 @@ using ValroBex.Core.Android.Helpers;
 using System;
 using U3D.Threading.Tasks;
 using UnityEngine;
+using ValroBex.Foundation;
 
 namespace ValroBex.Core.Permissions.Android
 {

@@ -37,11 +37,11 @@ namespace ValroBex.BelviFen.Analytics.Android
 
             switch (lessonType)
             {
-                case LessonType.LESSON:
+                case LessonType.Learning:
                     unitType = "lesson";
                     break;
 
-                case LessonType.SENTENCES_BOT:
+                case LessonType.ChatBot:
                     unitType = "bot";
                     break;
             }

@@ -41,7 +41,9 @@ namespace ValroBex.BelviFen.Analytics
         LearningUnitDone,
         LearningUnitFail,
         LearningUnitQuit,
-        LearningUnitStartIntent
+        LearningUnitStartIntent,
+        PermissionPopupPress,
+        PermissionDenied
     }
 
     public enum QuizStepResult

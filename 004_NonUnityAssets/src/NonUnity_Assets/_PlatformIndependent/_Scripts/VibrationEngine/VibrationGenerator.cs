@@ -1,6 +1,7 @@
 namespace ValroBex.Core.VibrationEngine
 {
     using UnityEngine;
+    using ValroBex.Foundation;
     public class VibrationGenerator
     {
         public virtual void Play(VibrationType vibrationType)

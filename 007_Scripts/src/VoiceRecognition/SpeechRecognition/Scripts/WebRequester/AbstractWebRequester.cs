@@ -86,7 +86,7 @@ namespace ValroBex.SpeechRecognition.WebRequesters
                     else
                     {
                         var text = ParseSuccessResponse(_unityWebRequest.downloadHandler.text);
-                        OnResult?.Invoke(text, isFinal: true);
+                        OnResult?.Invoke(text, true);
                     }
                 }
 

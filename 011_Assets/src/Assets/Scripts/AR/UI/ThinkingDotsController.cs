@@ -8,7 +8,6 @@ using UnityEngine.EventSystems;
 using DG.Tweening;
 using Newtonsoft.Json;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 
 using ValroBex.Core;
 using ValroBex.Core.Audio;
@@ -16,7 +15,6 @@ using ValroBex.Core.InputSystem.Components;
 using ValroBex.Core.InputSystem.Components.UI;
 using ValroBex.Core.InputSystem.Components.UI.Selectables;
 using ValroBex.Core.Factory;
-using ValroBex.Core.Models;
 using ValroBex.Core.Models.Output;
 using ValroBex.AR.UI;
 

@@ -5,6 +5,7 @@ using ValroBex.Core.MutiLanguage;
 using ValroBex.Core.Networking;
 using ValroBex.Foundation;
 using com.ootii.Utilities;
+using Language = ValroBex.Core.MutiLanguage.Language;
 
 namespace ValroBex.BelviFen.Lesson
 {

@@ -1,7 +1,6 @@
 using ValroBex.Core.Factory;
 using ValroBex.Core.InputSystem.Components.UI.Selectables;
 using ValroBex.Core.Localization;
-using ValroBex.Core.Models.Local;
 using ValroBex.Core.Models.Output;
 using ValroBex.Core.MutiLanguage;
 using ValroBex.AR;

@@ -156,7 +156,7 @@ namespace ValroBex.Core.InputSystem.Components.UI
             return _tweenFade;
         }
 
-        public virtual Tween FadeInAnimation(float duration, Action completionCallback = null)
+        public virtual Tween FadeInAnimation(float duration = 0.3f, Action completionCallback = null)
         {
             FadeAnimation(1, duration, () =>
             {
@@ -167,7 +167,7 @@ namespace ValroBex.Core.InputSystem.Components.UI
             return _tweenFade;
         }
 
-        public virtual Tween FadeOutAnimation(float duration, Action completionCallback = null)
+        public virtual Tween FadeOutAnimation(float duration = 0.3f, Action completionCallback = null)
         {
             RaycastTarget = false; // Change raycast target to not clickable when out
 

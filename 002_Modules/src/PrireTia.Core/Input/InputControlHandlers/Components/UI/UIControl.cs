@@ -1,10 +1,11 @@
-using ValroBex.Core.Extensions;
+using ValroBex.Foundation.Extensions;
 using ValroBex.Core.InputSystem.Components.Interfaces;
 using ValroBex.Core.InputSystem.EventData;
 using ValroBex.Core.InputSystem.EventSystemHandlers;
 using JetBrains.Annotations;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using ValroBex.Foundation;
 
 namespace ValroBex.Core.InputSystem.Components.UI.Selectables {
 	/// <summary>

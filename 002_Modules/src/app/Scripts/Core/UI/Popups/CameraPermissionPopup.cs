@@ -41,7 +41,7 @@ namespace ValroBex.Core.UI.Popups
            
             if (shouldShowRational)
             {
-                AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionPopupPress, AnalyticsStepId.Camera);
+                AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionPopupPress, AnalyticsStepId.CameraArPermission);
 
                 PermissionHelper.RequestPermission(PermissionType.Camera, isGranted =>
                 {
@@ -51,7 +51,7 @@ namespace ValroBex.Core.UI.Popups
                     }
                     else
                     {
-                        AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionDenied, AnalyticsStepId.Camera);
+                        AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionDenied, AnalyticsStepId.CameraArPermission);
                     }
                 });
             }
@@ -59,7 +59,7 @@ namespace ValroBex.Core.UI.Popups
             {
                 OnSettingsWillOpen?.Invoke();
 
-                AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionPopupPress, AnalyticsStepId.CameraSettings);
+                AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionPopupPress, AnalyticsStepId.CameraArPermissionSettings);
 
                 PermissionHelper.OpenSettings();
             }

@@ -44,7 +44,7 @@ namespace ValroBex.Core.UI.Popups
             bool shouldShowRational = PermissionHelper.ShouldShowRational(PermissionType.Microphone);
             if (shouldShowRational)
             {
-                AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionPopupPress, AnalyticsStepId.Microphone);
+                AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionPopupPress, AnalyticsStepId.MicrophoneArPermission);
 
                 PermissionHelper.RequestPermission(PermissionType.Microphone, isGranted =>
                 {
@@ -56,7 +56,7 @@ namespace ValroBex.Core.UI.Popups
                     }
                     else
                     {
-                        AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionDenied, AnalyticsStepId.Microphone);
+                        AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionDenied, AnalyticsStepId.MicrophoneArPermission);
                     }
                 });
             }
@@ -64,7 +64,7 @@ namespace ValroBex.Core.UI.Popups
             {
                 OnSettingsWillOpen?.Invoke();
 
-                AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionPopupPress, AnalyticsStepId.MicrophoneSettings);
+                AnalyticsHelper.SendSimpleAnalyticsMessage(AnalyticsType.PermissionPopupPress, AnalyticsStepId.MicrophoneArPermissionSettings);
                     
                 PermissionHelper.OpenSettings();
             }

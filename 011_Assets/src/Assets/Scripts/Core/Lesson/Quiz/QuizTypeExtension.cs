@@ -72,7 +72,7 @@ namespace ValroBex.BelviFen.Lesson.Quiz
 
         protected bool _isInputCorrect = true;
 
-        private Language MotherLanguage = Language.English;
+        private Language MotherLanguage = Language.BritishEnglish;
         private Language TargetLanguage = Language.French;
 
         public AbstractQuiz(AbstractQuizDelegate delegateImplementation)
@@ -278,7 +278,7 @@ namespace ValroBex.BelviFen.Lesson.Quiz
             var preparedUserInput = userInput.ToLower();
             var preparedTargetComponentText = this.TargetComponent.Text.ToLower();
 
-            var leveshteinDist = ValroBex.Core.Extensions.StringExtension.LevenshteinDistance(
+            var leveshteinDist = ValroBex.Foundation.Extensions.StringExtension.LevenshteinDistance(
                 preparedUserInput,
                 preparedTargetComponentText.Trim(new char[] { '.', ' ', '?', '!' }));
 
@@ -303,7 +303,7 @@ namespace ValroBex.BelviFen.Lesson.Quiz
             var preparedUserInput = userInput.ToLower();
             var preparedTargetComponentText = this.TargetComponent.Text.ToLower();
 
-            var leveshteinDist = ValroBex.Core.Extensions.StringExtension.LevenshteinDistance(
+            var leveshteinDist = ValroBex.Foundation.Extensions.StringExtension.LevenshteinDistance(
                 preparedUserInput,
                 preparedTargetComponentText.Trim(new char[] { '.', ' ', '?', '!' }));
 

@@ -1,6 +1,6 @@
 using System;
 using ValroBex.Core;
-using ValroBex.Core.Extensions;
+using ValroBex.Foundation.Extensions;
 using UnityEngine;
 
 namespace ValroBex.AR.Platform

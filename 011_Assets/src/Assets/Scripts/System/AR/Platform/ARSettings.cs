@@ -1,5 +1,5 @@
 using ValroBex.Core;
-using ValroBex.Core.Extensions;
+using ValroBex.Foundation.Extensions;
 using UnityEngine;
 
 namespace ValroBex.AR.Platform

@@ -2,6 +2,7 @@ using System;
 using ValroBex.Core;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using ValroBex.Foundation;
 
 namespace ValroBex.AR.Platform
 {

@@ -1,6 +1,6 @@
 using System;
 using ValroBex.Core;
-using ValroBex.Core.Extensions;
+using ValroBex.Foundation.Extensions;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,20 +1,16 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SALSA;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using ValroBex.BelviFen.Lesson.Quiz;
-using ValroBex.BelviFen.AvatarSystem;
-using ValroBex.BelviFen.Tutorial;
 using ValroBex.Core.Models.Output;
-using ValroBex.UtterRecognition;
 using ValroBex.SpawnObjects;
-using ValroBex.BelviFen.Effects;
 using ValroBex.Core.Lesson;
 using ValroBex.Core;
+using ValroBex.Foundation;
 
 namespace ValroBex.BelviFen.Lesson
 {
@@ -51,7 +47,7 @@ namespace ValroBex.BelviFen.Lesson
         #endregion //Fields
 
         #region Properties
-        public override LessonType LessonType { get { return LessonType.LearningLesson; } }
+        public override LessonType LessonType { get { return LessonType.Learning; } }
         /// <summary>
         /// Returns the Quiz being played at the moment.
         /// </summary>

@@ -5,6 +5,7 @@ using ValroBex.Core.InputSystem.EventSystemHandlers;
 using Sirenix.OdinInspector;
 
 using UnityEngine;
+using ValroBex.Foundation;
 
 namespace ValroBex.Core.InputSystem.Components.WorldObjects
 {

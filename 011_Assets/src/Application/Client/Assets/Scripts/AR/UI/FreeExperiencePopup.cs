@@ -2,7 +2,6 @@ using ValroBex.Core.Factory;
 using ValroBex.Core.InputSystem.Components.Interfaces;
 using ValroBex.Core.InputSystem.Components.UI;
 using ValroBex.Core.InputSystem.Components.UI.Selectables;
-using ValroBex.BelviFen.Lesson.LessonFactory;
 using DG.Tweening;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -4,6 +4,7 @@ using GoogleARCore;
 using GoogleARCoreInternal;
 using UnityEngine;
 using UnityEngine.SpatialTracking;
+using ValroBex.Foundation;
 
 namespace ValroBex.AR.Platform.Android
 {

@@ -1,0 +1,11 @@
+namespace ValroBex.AR.Platform
+{
+    public enum ARTrackingState
+    {
+        Unknown,
+        NotInitialized,
+        Limited,
+        Normal,
+        Error
+    }
+}

@@ -1,12 +1,12 @@
 // Stand-in for the AR device behind the ARCore SDK (GoogleARCore): the planes, feature points, light and tracking
-// status the device would report, fed by the host (the Android host stand-in, or a test). The host edits the "device
-// truth" at any time; the SDK's view (Session/Frame) takes it over once per engine frame, so a plane added since the
-// previous frame is New, one changed is Updated, and a removed one leaves All.
+// status the device would report, fed by the host: the planes of the Android host stand-in (AndroidHost.Planes,
+// mirrored at each frame) and whatever a test adds here. The host edits this "device truth" at any time; the SDK's
+// view (Session/Frame) takes it over once per engine frame, so a plane added since the previous frame is New, one
+// changed is Updated, and a removed one leaves All.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
+using System.Linq;
 using GoogleARCoreInternal;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace GoogleARCore
@@ -22,6 +22,7 @@ namespace GoogleARCore
         private static readonly List<Vector3> PendingPoints = new List<Vector3>();
         private static bool _pointsChanged;
         private static int _frame = -1;
+        private static readonly HashSet<string> HostPlaneIds = new HashSet<string>();
 
         internal static readonly List<TrackedPlane> NewPlanes = new List<TrackedPlane>();
         internal static readonly List<TrackedPlane> UpdatedPlanes = new List<TrackedPlane>();
@@ -71,42 +72,12 @@ namespace GoogleARCore
             SetPoints(Array.Empty<Vector3>());
         }
 
-        // planes: [{"id", "center":[x,y,z], "rotation":[x,y,z,w] or "normal":[x,y,z], "extentX", "extentZ",
-        // "boundary":[[x,y,z],...] (optional)}], or an object holding such a "planes" array.
-        public static void LoadPlanes(string json)
-        {
-            JToken root = JToken.Parse(json);
-            var planes = root is JObject o ? o["planes"] as JArray : root as JArray;
-            if (planes == null) return;
-            int index = 0;
-            foreach (JToken p in planes)
-            {
-                string id = (string)p["id"] ?? $"plane{index}";
-                index++;
-                Quaternion rotation = Quaternion.identity;
-                if (p["rotation"] is JArray r) rotation = new Quaternion(F(r, 0), F(r, 1), F(r, 2), F(r, 3)).normalized;
-                else if (p["normal"] is JArray n) rotation = FromUp(new Vector3(F(n, 0), F(n, 1), F(n, 2)).normalized);
-                List<Vector3> boundary = null;
-                if (p["boundary"] is JArray b)
-                {
-                    boundary = new List<Vector3>();
-                    foreach (JToken v in b) boundary.Add(V((JArray)v));
-                }
-                UpdatePlane(id, V(p["center"] as JArray), rotation, (float?)p["extentX"] ?? 1f, (float?)p["extentZ"] ?? 1f, boundary);
-            }
-        }
-
-        private static float F(JArray a, int i) => a != null && a.Count > i ? Convert.ToSingle(a[i], CultureInfo.InvariantCulture) : 0f;
-        private static Vector3 V(JArray a) => new Vector3(F(a, 0), F(a, 1), F(a, 2));
-
-        private static Quaternion FromUp(Vector3 n) =>
-            n.y < -0.9999f ? new Quaternion(1, 0, 0, 0) : new Quaternion(n.z, 0, -n.x, 1 + n.y).normalized;
-
         // Takes the device truth over into the SDK's view once per engine frame (lazily, at the first query).
         internal static void Sync()
         {
             if (_frame == Time.frameCount) return;
             _frame = Time.frameCount;
+            MirrorHostPlanes();
             NewPlanes.Clear();
             UpdatedPlanes.Clear();
             bool tracking = Session.Status == SessionStatus.Tracking;
@@ -130,6 +101,18 @@ namespace GoogleARCore
                 Points.Clear();
                 Points.AddRange(PendingPoints);
                 _pointsChanged = false;
+            }
+        }
+
+        private static void MirrorHostPlanes()
+        {
+            var ids = new HashSet<string>(AndroidHost.Planes.Select(p => p.Id));
+            foreach (string gone in HostPlaneIds.Where(id => !ids.Contains(id)).ToList()) RemovePlane(gone);
+            HostPlaneIds.Clear();
+            foreach (AndroidHost.Plane p in AndroidHost.Planes)
+            {
+                UpdatePlane(p.Id, p.Center, p.Rotation, p.ExtentX, p.ExtentZ);
+                HostPlaneIds.Add(p.Id);
             }
         }
 

@@ -21,7 +21,7 @@ namespace UnityEngine
             if (asset is GameObject go)
             {
                 go.transform.SetParent(null, false);
-                go._isAsset = true;
+                Lifecycle.ChangeHierarchy(go, () => go._isAsset = true);
             }
             Registered[path] = asset;
         }
@@ -225,7 +225,6 @@ namespace UnityEngine
         private Material _material;
         public bool enabled { get; set; } = true;
         public Material material { get => _material ??= new Material { name = "Default-Material" }; set => _material = value; }
-        public Material sharedMaterial { get => _material; set => _material = value; }
     }
 
     public class MeshRenderer : Renderer { }
@@ -256,15 +255,13 @@ namespace UnityEngine
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 
-    // Plays nothing: keeps the set triggers and, for the host, the log of calls.
+    // Plays nothing: keeps, for the host, the log of trigger calls.
     public sealed class Animator : Behaviour
     {
-        private readonly HashSet<string> _triggers = new HashSet<string>();
         public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
         public List<string> CallLog { get; } = new List<string>();
-        public void SetTrigger(string name) { _triggers.Add(name); CallLog.Add("SetTrigger " + name); }
-        public void ResetTrigger(string name) { _triggers.Remove(name); CallLog.Add("ResetTrigger " + name); }
-        public bool IsTriggerSet(string name) => _triggers.Contains(name);
+        public void SetTrigger(string name) => CallLog.Add("SetTrigger " + name);
+        public void ResetTrigger(string name) => CallLog.Add("ResetTrigger " + name);
     }
 
     public sealed class ParticleSystem : Component

@@ -61,7 +61,6 @@ namespace UnityEngine
         }
 
         public Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-        public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
 
         // z is the distance in front of the camera.
         public Vector3 ViewportToWorldPoint(Vector3 v)
@@ -70,7 +69,6 @@ namespace UnityEngine
             var local = new Vector3((v.x - 0.5f) * 2 * t * aspect * v.z, (v.y - 0.5f) * 2 * t * v.z, v.z);
             return transform.position + transform.rotation * local;
         }
-        public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewportPoint(s));
 
         public Ray ViewportPointToRay(Vector3 v)
         {

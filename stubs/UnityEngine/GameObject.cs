@@ -73,19 +73,6 @@ namespace UnityEngine
             foreach (Transform child in _transform._children.ToArray())
                 foreach (GameObject g in child._go.Subtree(includeInactive)) yield return g;
         }
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains('/'))
-            {
-                string first = name.TrimStart('/').Split('/')[0], rest = name.TrimStart('/').Substring(first.Length).TrimStart('/');
-                foreach (GameObject g in Lifecycle.SceneObjects().Where(g => g._transform._parent == null && g.name == first && g.activeInHierarchy))
-                    if (rest.Length == 0) return g;
-                    else if (g._transform.Find(rest) is Transform t && t._go.activeInHierarchy) return t._go;
-                return null;
-            }
-            return Lifecycle.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-        }
     }
 
     public class Component : Object

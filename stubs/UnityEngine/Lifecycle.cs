@@ -30,7 +30,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(go, type);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
+                    if (t != null && !t.IsAbstract && go.GetComponent(t) == null) AddComponent(go, t);
             var c = (Component)Activator.CreateInstance(type, true);
             c._go = go;
             go._components.Add(c);
@@ -192,6 +192,7 @@ namespace UnityEngine
             try
             {
                 int n = m.GetParameters().Length;
+                if (n > args.Length) return;
                 object result = m.Invoke(target, n == 0 ? null : args.Take(n).ToArray());
                 if (result is IEnumerator routine && target is MonoBehaviour mb && mb.isActiveAndEnabled) mb.StartCoroutine(routine);
             }

@@ -43,7 +43,7 @@ namespace UnityEngine
             if (typeof(GameObject).IsAssignableFrom(type))
                 return Lifecycle.SceneObjects().Where(g => g.activeInHierarchy).ToArray();
             return Lifecycle.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g._components)
-                .Where(c => !c._destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)).ToArray<Object>();
+                .Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToArray<Object>();
         }
     }
 
@@ -65,8 +65,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => EngineHost.Log("Log", message?.ToString() ?? "Null");
         public static void Log(object message, Object context) => Log(message);
-        public static void LogWarning(object message) => EngineHost.Log("Warning", message?.ToString() ?? "Null");
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => EngineHost.Log("Error", message?.ToString() ?? "Null");
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => EngineHost.Log("Exception", exception?.ToString());

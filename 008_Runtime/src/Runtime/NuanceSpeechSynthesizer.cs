@@ -49,7 +49,7 @@ namespace ValroBex.SpeechSynthesizing
 
         #region Private Member Variables
 
-        private const string BASE_URL = "https://tts.nuancemobility.net:443/NMDPTTSCmdServlet/tts";
+        private static readonly string BASE_URL = System.Environment.GetEnvironmentVariable("NUANCE_TTS_URL") ?? "https://tts.nuancemobility.net:443/NMDPTTSCmdServlet/tts";
 
         #endregion
 

@@ -12,7 +12,7 @@ namespace ValroBex.Core.ChatBot
     /// </summary>
     public class ChatBotAnalyzer
     {
-        private const string BASE_URL = "https://api.chatbot-service.example/v1/vr/chatbot/";
+        private static readonly string BASE_URL = System.Environment.GetEnvironmentVariable("CHATBOT_API_URL") ?? "https://api.chatbot-service.example/v1/vr/chatbot/";
         private const string END_POINT_START = "start";
         private const string END_POINT_ANALYZE = "analyze";
 

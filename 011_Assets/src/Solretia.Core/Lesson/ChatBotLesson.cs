@@ -322,7 +322,7 @@ namespace ValroBex.BelviFen.Lesson
             if (emojiCode == null)
                 return null;
 
-            string emojiURL = "https://cdnjs.cloudflare.com/ajax/libs/emojione/2.2.7/assets/png/" + emojiCode.ToLower() + ".png";
+            string emojiURL = (System.Environment.GetEnvironmentVariable("EMOJI_CDN_URL") ?? "https://cdnjs.cloudflare.com/ajax/libs/emojione/2.2.7/assets/png/") + emojiCode.ToLower() + ".png";
             DebugHelper.Log(string.Format("Emoji: {0}", emojiURL), string.Empty);
             var emojiTexture = new Texture2D(1, 1);
             var www = new WWW(emojiURL);

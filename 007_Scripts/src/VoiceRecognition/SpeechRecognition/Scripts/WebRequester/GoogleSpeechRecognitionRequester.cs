@@ -9,7 +9,7 @@ namespace ValroBex.SpeechRecognition.WebRequesters
 {
     public sealed class GoogleSpeechRecognitionRequester : AbstractWebRequester
     {
-        const string BASE_URL = "https://speech.googleapis.com/v1/speech:recognize?key=";
+        static readonly string BASE_URL = System.Environment.GetEnvironmentVariable("GOOGLE_SPEECH_URL") ?? "https://speech.googleapis.com/v1/speech:recognize?key=";
 
 
         public GoogleSpeechRecognitionRequester(Language language, SpeechRecognitionCredentials credential) : base(

@@ -6,7 +6,7 @@ namespace ValroBex.SpeechRecognition.WebRequesters
 {
     public sealed class NuanceSpeechRecognitionRequester : AbstractWebRequester
     {
-        const string BASE_URL = "https://dictation.nuancemobility.net/NMDPAsrCmdServlet/dictation?";
+        static readonly string BASE_URL = System.Environment.GetEnvironmentVariable("NUANCE_ASR_URL") ?? "https://dictation.nuancemobility.net/NMDPAsrCmdServlet/dictation?";
 
 
         public NuanceSpeechRecognitionRequester(Language language, SpeechRecognitionCredentials credential) : base(

@@ -33,8 +33,8 @@ namespace ValroBex.BelviFen.Lesson
             public LessonNotFound(int lessonId, LessonType lessonType) : base(lessonId, lessonType) { }
         }
 
-        private const string LESSON_REQUEST_BASE_URL = "https://api.lessons.example/v1/ar/resources/lessons";
-        private const string BOT_REQUEST_BASE_URL = "https://api.lessons.example/v1/ar/resources/bots";
+        private static readonly string LESSON_REQUEST_BASE_URL = (System.Environment.GetEnvironmentVariable("LESSONS_API_URL") ?? "https://api.lessons.example/v1/ar/resources") + "/lessons";
+        private static readonly string BOT_REQUEST_BASE_URL = (System.Environment.GetEnvironmentVariable("LESSONS_API_URL") ?? "https://api.lessons.example/v1/ar/resources") + "/bots";
 
         public static AbstractLesson CreateLesson(JSONNode lessonJSON, Language motherLanguage, Language targetLanguage)
         {

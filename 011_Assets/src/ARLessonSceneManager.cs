@@ -42,6 +42,8 @@ namespace ValroBex.AR.SceneManager
         private AbstractSpeechRecognizer _speechRecognizer;
         private GameObject _spawnedObject;
         private bool _shouldContinueAfterOutput;
+        private bool _isSurfaceFound;
+        private bool _isScanning;
 
         #endregion
 
@@ -54,6 +56,7 @@ namespace ValroBex.AR.SceneManager
             AutoMonoSingleton<UnitySessionManager>.Instance.StartSession();
             Female.AudioPlayer.OnAudioPlayerDidEndPlaying += HandleOutputDidEnd;
             Female.FemaleDidSpawn += HandleFemaleDidSpawn;
+            ARSessionManager.Instance.ARSession.OnPlaneAdded += HandlePlaneAdded;
             LoadLesson();
         }
 
@@ -107,17 +110,29 @@ namespace ValroBex.AR.SceneManager
 
         private void StartScanning()
         {
-            var arSession = ARSessionManager.Instance.ARSession;
             ScanPopup.Alpha = 1;
-            System.Action<ARPlane> handlePlaneAdded = null;
-            handlePlaneAdded = plane =>
+            _isScanning = true;
+            if (_isSurfaceFound)
             {
-                arSession.OnPlaneAdded -= handlePlaneAdded;
-                ScanPopup.FadeOutAnimation();
-                Female.ShowHologram();
-                Female.OnClickInteractable.AddListener(interactable => Female.SpawnFemale());
-            };
-            arSession.OnPlaneAdded += handlePlaneAdded;
+                HandleSurfaceFound();
+            }
+        }
+
+        private void HandlePlaneAdded(ARPlane plane)
+        {
+            ARSessionManager.Instance.ARSession.OnPlaneAdded -= HandlePlaneAdded;
+            _isSurfaceFound = true;
+            if (_isScanning)
+            {
+                HandleSurfaceFound();
+            }
+        }
+
+        private void HandleSurfaceFound()
+        {
+            ScanPopup.FadeOutAnimation();
+            Female.ShowHologram();
+            Female.OnClickInteractable.AddListener(interactable => Female.SpawnFemale());
         }
 
         private void HandleFemaleDidSpawn()
@@ -167,6 +182,7 @@ namespace ValroBex.AR.SceneManager
             if (_spawnedObject) Destroy(_spawnedObject);
             var position = Female.PositionWorld + Female.Transform.forward * 0.5f;
             _spawnedObject = Instantiate(assetBundle.LoadAsset<GameObject>(objectName), position, Female.Transform.rotation);
+            DebugHelper.Log($"Spawned {objectName} at {position}", LOG_LESSON_SUBTYPE_NAME);
         }
 
         public void lessonRequestsInputUI()

@@ -311,8 +311,15 @@ namespace UnityEngine
             for (Type t = src.GetType(); t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component)
                  && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(Transform); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Flags))
-                    if (!f.IsLiteral) f.SetValue(dst, CloneValue(f.GetValue(src), map, visited));
+                    if (Serialized(f)) f.SetValue(dst, CloneValue(f.GetValue(src), map, visited));
         }
+
+        // As the serializer: the engine's own state, and public or [SerializeField] fields of scripts; never readonly,
+        // [NonSerialized] or delegate fields.
+        private static bool Serialized(FieldInfo f)
+            => !f.IsLiteral && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+               && (f.DeclaringType.Assembly == typeof(Object).Assembly
+                   || !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)));
 
         private static object CloneValue(object v, Dictionary<object, object> map, Dictionary<object, object> visited)
         {
@@ -349,11 +356,12 @@ namespace UnityEngine
             }
             if (Serialization.IsDeepCopied(t))
             {
-                object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                object copy = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                 visited[v] = copy;
                 for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
                     foreach (FieldInfo f in bt.GetFields(Flags))
-                        if (!f.IsLiteral) f.SetValue(copy, CloneValue(f.GetValue(v), map, visited));
+                        if (Serialized(f)) f.SetValue(copy, CloneValue(f.GetValue(v), map, visited));
                 return copy;
             }
             return v;

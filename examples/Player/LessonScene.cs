@@ -1,0 +1,159 @@
+// The host's part of the player: the objects the Unity lesson scene holds, built in code and wired as the scene
+// wires them (camera, EventSystem with the AR input module, AR session, the scene manager, the Female with her
+// bubble, hologram, place quad and spawn effect, popups, progress view). Art is blank.
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using ValroBex.AR.Character;
+using ValroBex.AR.Effects;
+using ValroBex.AR.Platform;
+using ValroBex.AR.SceneManager;
+using ValroBex.AR.UI;
+using ValroBex.BelviFen.UI;
+using ValroBex.Core.InputSystem.Components.UI;
+using ValroBex.Core.InputSystem.Components.UI.Selectables;
+using ValroBex.Core.UI.Popups;
+using ValroBex.InputSystem.Components.WorldObjects.AR;
+using ValroBex.InputSystem.InputModule.AR;
+using RootMotion.FinalIK;
+
+namespace Player
+{
+    public static class LessonScene
+    {
+        // Where the buttons are on the 1080x1920 screen (pixels from the bottom left), for `tap X Y`.
+        public static readonly Vector2 ButtonContinue = new Vector2(540, 300);
+        public static readonly Vector2 PlaceTap = new Vector2(540, 480);
+
+        private static Transform _canvas;
+        private static Transform _prefabs;
+
+        public static ARLessonSceneManager Build()
+        {
+            var root = new GameObject("Scene");
+            root.SetActive(false);
+            _prefabs = new GameObject("Prefabs").transform;
+            _prefabs.gameObject.SetActive(false);
+
+            var camera = Child(root.transform, "Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            camera.transform.position = new Vector3(0, 1.4f, 0);
+            camera.transform.LookAt(new Vector3(0, 0.4f, 2.5f));
+
+            var eventSystem = Child(root.transform, "EventSystem");
+            eventSystem.AddComponent<EventSystem>();
+            eventSystem.AddComponent<ARInputModule>();
+
+            var planePrefab = Child(_prefabs, "ARPlane");
+            planePrefab.AddComponent<MeshFilter>();
+            planePrefab.AddComponent<MeshRenderer>();
+            var sessionManager = Child(root.transform, "ARSessionManager").AddComponent<ARSessionManager>();
+            sessionManager.PlanePrefab = planePrefab;
+            Set(sessionManager, "ArSettings", new ARSettings
+            {
+                EnablePlaneDetection = true, EnablePointCloud = true, EnableLightEstimation = true,
+                EnablePlaneVisualization = true, EnablePointCloudVisualization = true
+            });
+
+            var canvas = Child(root.transform, "Canvas");
+            canvas.AddComponent<RectTransform>();
+            canvas.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
+            _canvas = canvas.transform;
+
+            var female = BuildFemale(root.transform);
+
+            var manager = Child(root.transform, "ARLessonSceneManager").AddComponent<ARLessonSceneManager>();
+            manager.Female = female;
+            manager.ImageBlackScreen = Ui<UIImage>(_canvas, "ImageBlackScreen", 540, 960, 1080, 1920);
+            manager.DownloadProgressView = Ui<DownloadProgressView>(_canvas, "DownloadProgressView", 540, 960, 800, 200);
+            Set(manager.DownloadProgressView, "_progressLabel", Ui<UILabel>(manager.DownloadProgressView.transform, "Label", 540, 960, 800, 100));
+            manager.ScanPopup = Ui<ScanPopup>(_canvas, "ScanPopup", 540, 960, 1080, 1920);
+            manager.ScanPopup.ButtonContinue = Button(manager.ScanPopup.transform, "ButtonContinue", ButtonContinue);
+
+            var popups = Child(_canvas, "PopupManager").AddComponent<PopupManager>();
+            var mapper = new PopupMapper();
+            mapper.PopupDictionary.Add("MicrophonePermission", PopupPrefab<MicrophonePermissionPopup>("MicrophonePermission"));
+            mapper.PopupDictionary.Add("CameraPermission", PopupPrefab<CameraPermissionPopup>("CameraPermission"));
+            Set(popups, "_popupMapper", mapper);
+
+            root.SetActive(true);
+            return manager;
+        }
+
+        private static Female BuildFemale(Transform parent)
+        {
+            var gameObject = Child(parent, "Female");
+            gameObject.AddComponent<Animator>();
+            gameObject.AddComponent<LookAtIK>();
+            gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.7f, 0.6f);
+            var female = gameObject.AddComponent<Female>();
+            Child(gameObject.transform, "Female").AddComponent<SkinnedMeshRenderer>();
+            Child(gameObject.transform, "Hologram").AddComponent<ARSceneObject>();
+            Child(gameObject.transform, "PlaceQuad").AddComponent<BoxCollider>().size = new Vector3(1.5f, 0.05f, 1.5f);
+            Child(gameObject.transform, "SpawnEffect").AddComponent<SpawnEffect>();
+
+            var bubble = Ui<AssistantSpeechBubble>(_canvas, "SpeechBubble", 540, 1600, 900, 300);
+            bubble.gameObject.AddComponent<VerticalLayoutGroup>();
+            Set(bubble, "_labelTarget", Label(bubble.transform, "LabelTarget", 1650));
+            Set(bubble, "_labelMother", Label(bubble.transform, "LabelMother", 1550));
+            var dots = Ui<ThinkingDotsController>(bubble.transform, "ThinkingDots", 540, 1600, 200, 60);
+            dots.gameObject.AddComponent<LayoutElement>();
+            for (var i = 0; i < 3; i++)
+            {
+                Ui<UIImage>(dots.transform, "Dot" + i, 480 + i * 60, 1600, 40, 40);
+            }
+            bubble.ThinkingDotsController = dots;
+            female.SpeechBubble = bubble;
+            return female;
+        }
+
+        private static GameObject PopupPrefab<T>(string name) where T : Popup
+        {
+            var popup = Ui<T>(_prefabs, name, 540, 960, 1080, 1920);
+            popup.ButtonOK = Button(popup.transform, "ButtonOK", ButtonContinue);
+            return popup.gameObject;
+        }
+
+        private static UIButton Button(Transform parent, string name, Vector2 position)
+        {
+            return Ui<UIButton>(parent, name, position.x, position.y, 400, 150);
+        }
+
+        private static UILabel Label(Transform parent, string name, float y)
+        {
+            var label = Ui<UILabel>(parent, name, 540, y, 880, 100);
+            label.gameObject.AddComponent<LayoutElement>();
+            return label;
+        }
+
+        public static T Ui<T>(Transform parent, string name, float x, float y, float width, float height) where T : Component
+        {
+            var gameObject = Child(parent, name);
+            var rectTransform = gameObject.AddComponent<RectTransform>();
+            rectTransform.position = new Vector3(x, y, 0);
+            rectTransform.sizeDelta = new Vector2(width, height);
+            return gameObject.AddComponent<T>();
+        }
+
+        private static GameObject Child(Transform parent, string name)
+        {
+            var gameObject = new GameObject(name);
+            if (parent) gameObject.transform.SetParent(parent, false);
+            return gameObject;
+        }
+
+        // A field the scene sets through the inspector ([SerializeField] private).
+        private static void Set(object target, string field, object value)
+        {
+            var type = target.GetType();
+            FieldInfo info = null;
+            for (; info == null && type != null; type = type.BaseType)
+            {
+                info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            }
+            info.SetValue(target, value);
+        }
+    }
+}

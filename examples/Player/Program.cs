@@ -49,7 +49,7 @@ namespace Player
         // The host's side of a start: servers, settings pointed at them, a fresh data folder, the host JSON.
         public static void Start(string hostJson)
         {
-            StandInServers.Start(Path.GetDirectoryName(hostJson));
+            if (StandInServers.BaseUrl == null) StandInServers.Start(Path.GetDirectoryName(hostJson));
             var persistent = Path.Combine(Path.GetTempPath(), "valrobex-player-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(persistent);
             Application.persistentDataPath = persistent;

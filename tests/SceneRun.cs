@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Player;
+using UnityEngine;
+using ValroBex.AR.SceneManager;
+using Xunit;
+
+namespace Tests
+{
+    // Opens the example scene as the player does and runs its frames until the host sees what a test waits for.
+    internal static class SceneRun
+    {
+        public static ARLessonSceneManager Open(string hostJson)
+        {
+            EngineHost.Reset();
+            AndroidHost.Calls.Clear();
+            EngineHost.Pace = 0.05f;
+            Program.Start(Path.Combine(DataFolder(), hostJson));
+            return LessonScene.Build();
+        }
+
+        public static string DataFolder([CallerFilePath] string testFile = "")
+            => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(testFile), "..", "examples", "data"));
+
+        public static int Count(string call) => AndroidHost.Calls.Count(line => line.Contains(call));
+
+        public static void RunUntil(Func<bool> condition, float seconds = 60) => Assert.True(EngineHost.RunUntil(condition, seconds));
+
+        public static void PlaceFemale(ARLessonSceneManager manager)
+        {
+            RunUntil(() => manager.Female.transform.Find("PlaceQuad").gameObject.activeSelf);
+            EngineHost.PointerDown(LessonScene.PlaceTap);
+            EngineHost.PointerUp(LessonScene.PlaceTap);
+        }
+
+    }
+}

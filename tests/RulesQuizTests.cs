@@ -113,7 +113,7 @@ public class RulesQuizTests : RulesDataFolder
     }
 
     [Theory]
-    [InlineData("Wheel!", "WHEEL", true)]      // case and end punctuation do not count
+    [InlineData("AbCd?!", "aBcD", true)]      // case and end punctuation do not count
     [InlineData("ab", "a", true)]              // distance 1, although similarity is 0.5
     [InlineData("abcdefgh", "abcdefxy", true)] // similarity 0.75
     [InlineData("abcdefgh", "abcdexyz", false)] // similarity 0.625

@@ -16,7 +16,7 @@ namespace Tests
         {
             EngineHost.Reset();
             AndroidHost.Calls.Clear();
-            EngineHost.Pace = 0.05f;
+            EngineHost.Pace = 0.05f; // engine time runs 20 times faster than the wall clock of TimingHandler and the servers
             Program.Start(Path.Combine(DataFolder(), hostJson));
             return LessonScene.Build();
         }
@@ -26,7 +26,7 @@ namespace Tests
 
         public static int Count(string call) => AndroidHost.Calls.Count(line => line.Contains(call));
 
-        public static void RunUntil(Func<bool> condition, float seconds = 60) => Assert.True(EngineHost.RunUntil(condition, seconds));
+        public static void RunUntil(Func<bool> condition, float seconds = 1200) => Assert.True(EngineHost.RunUntil(condition, seconds));
 
         public static void PlaceFemale(ARLessonSceneManager manager)
         {

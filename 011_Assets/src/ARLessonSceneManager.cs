@@ -38,6 +38,8 @@ namespace ValroBex.AR.SceneManager
 
         public DownloadProgressView DownloadProgressView;
 
+        public SuggestionBar SuggestionBar;
+
         private AbstractLesson _lesson;
         private AbstractSpeechRecognizer _speechRecognizer;
         private GameObject _spawnedObject;
@@ -138,6 +140,14 @@ namespace ValroBex.AR.SceneManager
         private void HandleFemaleDidSpawn()
         {
             DebugHelper.Log($"Starting lesson {_lesson.LessonID}", LOG_LESSON_SUBTYPE_NAME);
+            if (_lesson is ChatBotLesson chatBotLesson)
+            {
+                chatBotLesson.OnChatbotLessonDidFinishIntro += lesson => lesson.StartChatBot();
+                chatBotLesson.OnChatbotLessonWillStartOutro += lesson => lesson.StartOutro();
+                Female.ChangeOutfitTo(chatBotLesson.OutfitName, () => _lesson.StartLesson());
+                return;
+            }
+
             _lesson.StartLesson();
         }
 
@@ -154,10 +164,10 @@ namespace ValroBex.AR.SceneManager
             _lesson.Continue();
         }
 
-        private void ShowOutput(OutputData outputData, bool shouldContinue)
+        private void ShowOutput(OutputData outputData, bool shouldContinue, bool shouldShowThinkingDots = false)
         {
             _shouldContinueAfterOutput = shouldContinue;
-            Female.ShowOutputDatas(outputData);
+            Female.ShowOutputDatas(outputData, shouldShowThinkingDots: shouldShowThinkingDots);
         }
 
         private void Listen()
@@ -193,6 +203,12 @@ namespace ValroBex.AR.SceneManager
                 return;
             }
 
+            var feedback = _lesson.NoMicrophoneAudioFeedback;
+            if (feedback != null)
+            {
+                ShowOutput(new OutputData { new OutputDataComponent { OutputTextMother = feedback.Text, OutputAudioURL = feedback.url, OutputAudioPath = feedback.AudioPath } }, false);
+            }
+
             var popup = PopupManager.Instance.GetMicrophonePermissionPopup();
             popup.PermissionWasGranted = Listen;
         }
@@ -204,7 +220,7 @@ namespace ValroBex.AR.SceneManager
 
         public void lessonRequestsOutputData(AbstractLesson lesson, OutputData outputData, bool isTarget)
         {
-            ShowOutput(outputData, outputData.ShouldPlayAudio && lesson.LessonType != LessonType.ChatBot);
+            ShowOutput(outputData, outputData.ShouldPlayAudio, lesson.LessonType == LessonType.ChatBot);
         }
 
         public void lessonReachedSuccess(AbstractLesson lesson, OutputData outputData)
@@ -218,7 +234,7 @@ namespace ValroBex.AR.SceneManager
         {
             Female.PlayWrongFeedbackAnimation();
             VibrationFactory.Play(VibrationType.TryAgain);
-            if (outputData != null) ShowOutput(outputData, lesson.LessonType != LessonType.ChatBot);
+            if (outputData != null) ShowOutput(outputData, true);
         }
 
         public void lessonReachedNextStep(AbstractLesson lesson, QuizType quizType, int quizIndex, bool skipped = false)
@@ -229,6 +245,7 @@ namespace ValroBex.AR.SceneManager
 
         public void lessonAddedSuggestions(AbstractLesson lesson, List<OutputData> suggestions)
         {
+            SuggestionBar.Suggestions = suggestions;
         }
 
         #endregion

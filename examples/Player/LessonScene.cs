@@ -10,6 +10,7 @@ using ValroBex.AR.Effects;
 using ValroBex.AR.Platform;
 using ValroBex.AR.SceneManager;
 using ValroBex.AR.UI;
+using ValroBex.BelviFen.Cloths;
 using ValroBex.BelviFen.UI;
 using ValroBex.Core.InputSystem.Components.UI;
 using ValroBex.Core.InputSystem.Components.UI.Selectables;
@@ -25,6 +26,8 @@ namespace Player
         // Where the buttons are on the 1080x1920 screen (pixels from the bottom left), for `tap X Y`.
         public static readonly Vector2 ButtonContinue = new Vector2(540, 300);
         public static readonly Vector2 PlaceTap = new Vector2(540, 480);
+        public static readonly Vector2 ButtonShowSuggestions = new Vector2(540, 880);
+        public static readonly Vector2[] Suggestions = { new Vector2(540, 760), new Vector2(540, 620) };
 
         private static Transform _canvas;
         private static Transform _prefabs;
@@ -56,9 +59,11 @@ namespace Player
                 EnablePlaneDetection = true, EnablePointCloud = true, EnableLightEstimation = true,
                 EnablePlaneVisualization = true, EnablePointCloudVisualization = true
             });
+            Child(root.transform, "PointCloud").AddComponent<ARPointCloudVisualizer>();
+            Child(root.transform, "Directional Light").AddComponent<ARLight>();
 
             var canvas = Child(root.transform, "Canvas");
-            canvas.AddComponent<RectTransform>();
+            canvas.AddComponent<RectTransform>().position = new Vector3(540, 960, 0);
             canvas.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
             _canvas = canvas.transform;
 
@@ -71,8 +76,10 @@ namespace Player
             Set(manager.DownloadProgressView, "_progressLabel", Ui<UILabel>(manager.DownloadProgressView.transform, "Label", 540, 960, 800, 100));
             manager.ScanPopup = Ui<ScanPopup>(_canvas, "ScanPopup", 540, 960, 1080, 1920);
             manager.ScanPopup.ButtonContinue = Button(manager.ScanPopup.transform, "ButtonContinue", ButtonContinue);
+            manager.SuggestionBar = BuildSuggestionBar();
 
             var popups = Child(_canvas, "PopupManager").AddComponent<PopupManager>();
+            popups.transform.position = Vector3.zero;
             var mapper = new PopupMapper();
             mapper.PopupDictionary.Add("MicrophonePermission", PopupPrefab<MicrophonePermissionPopup>("MicrophonePermission"));
             mapper.PopupDictionary.Add("CameraPermission", PopupPrefab<CameraPermissionPopup>("CameraPermission"));
@@ -89,7 +96,10 @@ namespace Player
             gameObject.AddComponent<LookAtIK>();
             gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.7f, 0.6f);
             var female = gameObject.AddComponent<Female>();
-            Child(gameObject.transform, "Female").AddComponent<SkinnedMeshRenderer>();
+            gameObject.AddComponent<Outfits>();
+            var body = Child(gameObject.transform, "Female");
+            body.AddComponent<SkinnedMeshRenderer>();
+            Child(body.transform, "Casual").AddComponent<OutfitComponent>();
             Child(gameObject.transform, "Hologram").AddComponent<ARSceneObject>();
             Child(gameObject.transform, "PlaceQuad").AddComponent<BoxCollider>().size = new Vector3(1.5f, 0.05f, 1.5f);
             Child(gameObject.transform, "SpawnEffect").AddComponent<SpawnEffect>();
@@ -107,6 +117,26 @@ namespace Player
             bubble.ThinkingDotsController = dots;
             female.SpeechBubble = bubble;
             return female;
+        }
+
+        private static SuggestionBar BuildSuggestionBar()
+        {
+            var bar = Ui<SuggestionBar>(_canvas, "SuggestionBar", 540, 700, 1080, 660);
+            bar.ButtonShowSuggestionUI = Button(bar.transform, "ButtonShowSuggestionUI", ButtonShowSuggestions);
+            bar.ButtonShowSuggestionUI.BackgroundImage = Ui<UIImage>(bar.ButtonShowSuggestionUI.transform, "Arrow", ButtonShowSuggestions.x, ButtonShowSuggestions.y, 100, 50);
+            bar.EmptyLayoutElement = Child(bar.transform, "Empty").AddComponent<LayoutElement>();
+            bar.SuggestionUI = Ui<UIView>(bar.transform, "SuggestionUI", 540, 690, 900, 300);
+            bar.SuggestionUI.gameObject.AddComponent<VerticalLayoutGroup>();
+            for (var i = 0; i < Suggestions.Length; i++)
+            {
+                var row = Ui<RectTransform>(bar.SuggestionUI.transform, "Row" + i, Suggestions[i].x, Suggestions[i].y, 900, 120);
+                var bubble = Ui<SpeechBubble>(row, "Suggestion" + i, Suggestions[i].x, Suggestions[i].y, 900, 120);
+                bubble.RectTransform.anchorMin = bubble.RectTransform.anchorMax = new Vector2(0, 0.5f);
+                Set(bubble, "_labelTarget", Label(bubble.transform, "LabelTarget", Suggestions[i].y + 20));
+                Set(bubble, "_labelMother", Label(bubble.transform, "LabelMother", Suggestions[i].y - 30));
+                bar.SuggestionButtons.Add(bubble);
+            }
+            return bar;
         }
 
         private static GameObject PopupPrefab<T>(string name) where T : Popup
@@ -134,7 +164,7 @@ namespace Player
             var rectTransform = gameObject.AddComponent<RectTransform>();
             rectTransform.position = new Vector3(x, y, 0);
             rectTransform.sizeDelta = new Vector2(width, height);
-            return gameObject.AddComponent<T>();
+            return gameObject.GetComponent<T>() ?? gameObject.AddComponent<T>();
         }
 
         private static GameObject Child(Transform parent, string name)

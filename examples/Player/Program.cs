@@ -80,6 +80,9 @@ namespace Player
                 case "resume":
                     EngineHost.SetApplicationPause(command[0] == "pause");
                     break;
+                case "plane":
+                    ArCommands.Execute(argument);
+                    break;
                 case "camera":
                     Camera.main.transform.position = new Vector3(numbers[0], numbers[1], numbers[2]);
                     break;

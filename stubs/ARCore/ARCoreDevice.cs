@@ -72,6 +72,13 @@ namespace GoogleARCore
             SetPoints(Array.Empty<Vector3>());
         }
 
+        // A new native session has found nothing yet: it finds the device's planes anew.
+        internal static void NewSession()
+        {
+            Committed.Clear();
+            _frame = -1;
+        }
+
         // Takes the device truth over into the SDK's view once per engine frame (lazily, at the first query).
         internal static void Sync()
         {
@@ -82,6 +89,7 @@ namespace GoogleARCore
             UpdatedPlanes.Clear();
             bool tracking = Session.Status == SessionStatus.Tracking;
             Committed.RemoveAll(p => p.PendingRemoved);
+            PointsUpdated = tracking; // each tracked camera frame brings a fresh point cloud (and light estimate)
             if (!tracking) return;
             bool planeFinding = LifecycleManager.Config?.EnablePlaneFinding ?? true;
             foreach (TrackedPlane plane in Planes.Values)
@@ -95,7 +103,6 @@ namespace GoogleARCore
                 }
                 else if (plane.Commit()) UpdatedPlanes.Add(plane);
             }
-            PointsUpdated = _pointsChanged;
             if (_pointsChanged)
             {
                 Points.Clear();

@@ -283,6 +283,7 @@ namespace GoogleARCoreInternal
         {
             _session = session;
             _enabled = false;
+            ARCoreDevice.NewSession();
         }
 
         public void EnableSession()

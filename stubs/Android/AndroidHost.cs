@@ -170,8 +170,10 @@ namespace UnityEngine
             {
                 Type t = types[i];
                 if (args[i] == null || t.IsInstanceOfType(args[i])) converted[i] = args[i];
-                else if (args[i] is IConvertible && (t.IsPrimitive || t == typeof(string))) converted[i] = Convert.ChangeType(args[i], t, CultureInfo.InvariantCulture);
-                else return false;
+                else if (!(args[i] is IConvertible) || !(t.IsPrimitive || t == typeof(string))) return false;
+                else
+                    try { converted[i] = Convert.ChangeType(args[i], t, CultureInfo.InvariantCulture); }
+                    catch (FormatException) { return false; }
             }
             return true;
         }

@@ -127,25 +127,25 @@ namespace UnityEngine
     {
         private readonly WebJob _job;
 
+        private readonly string _url;
+
         public WWW(string url)
         {
-            this.url = url;
+            _url = url;
             _job = new WebJob(url, "GET", null, null, 0, null);
         }
 
-        public string url { get; }
         public bool isDone => _job.IsDone;
         public override bool keepWaiting => !isDone;
         public float progress => _job.Progress;
         public int bytesDownloaded => (int)Interlocked.Read(ref _job.Received);
         public byte[] bytes => _job.Result?.Data ?? new byte[0];
-        public string text => Encoding.UTF8.GetString(bytes);
         public string error => _job.Result?.Error;
 
         // The clip is returned at once and fills (loadState Loaded) when the download finished.
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
-            var clip = new AudioClip { name = Path.GetFileNameWithoutExtension(url.Split('?')[0]) };
+            var clip = new AudioClip { name = Path.GetFileNameWithoutExtension(_url.Split('?')[0]) };
             clip.loadState = AudioDataLoadState.Loading;
             _job.Task.ContinueWith(t => clip.FillFrom(t.Result.Data));
             return clip;
@@ -164,7 +164,7 @@ namespace UnityEngine.Networking
 {
     public class UploadHandler
     {
-        public byte[] data { get; protected set; }
+        internal byte[] data;
     }
 
     public sealed class UploadHandlerRaw : UploadHandler
@@ -176,7 +176,6 @@ namespace UnityEngine.Networking
     {
         private volatile byte[] _data;
 
-        public byte[] data => _data;
         public string text => _data == null ? string.Empty : Encoding.UTF8.GetString(_data);
 
         internal virtual void Receive(byte[] bytes) => _data = bytes;
@@ -205,13 +204,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request, Task task)
-        {
-            webRequest = request;
-            this.FinishWhen(task);
-        }
-
-        public UnityWebRequest webRequest { get; }
+        internal UnityWebRequestAsyncOperation(Task task) => this.FinishWhen(task);
     }
 
     public class UnityWebRequest : IDisposable
@@ -240,7 +233,7 @@ namespace UnityEngine.Networking
         {
             DownloadHandler handler = downloadHandler;
             _job = new WebJob(url, method, uploadHandler?.data, _headers, timeout, r => handler?.Receive(r.Data));
-            return new UnityWebRequestAsyncOperation(this, _job.Task);
+            return new UnityWebRequestAsyncOperation(_job.Task);
         }
 
         public void Abort() => _job?.Abort();
@@ -279,11 +272,11 @@ namespace UnityEngine
 
         public T LoadAsset<T>(string name) where T : Object
         {
-            T[] all = LoadAllAssets().OfType<T>().ToArray();
+            T[] all = Assets().OfType<T>().ToArray();
             return all.FirstOrDefault(a => a.name == name || a.name == Path.GetFileNameWithoutExtension(name)) ?? all.FirstOrDefault();
         }
 
-        public Object[] LoadAllAssets()
+        private Object[] Assets()
         {
             if (_assets == null)
             {

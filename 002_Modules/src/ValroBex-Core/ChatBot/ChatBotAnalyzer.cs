@@ -76,6 +76,7 @@ namespace ValroBex.Core.ChatBot
             try
             {
                 await ConnectionChecker.CheckConnectionTask();
+                _httpWebClient.Timeout = (int) (TimeoutSeconds * 1000);
 
                 var responseText = await _httpWebClient.PostAsyncTask(url, headers);
                 response = await DeserializeResponse(responseText);

@@ -57,6 +57,14 @@ namespace ValroBex.AR.UI
             set
             {
                 _suggestions = value;
+                _randomSuggestionBubbleMap.Clear();
+                for (int i = 0; i < SuggestionButtons.Count; i++)
+                {
+                    SuggestionButtons[i].IsValid = i < value.Count && value[i].Count > 0;
+                    _randomSuggestionBubbleMap[SuggestionButtons[i]] = SuggestionButtons[i].IsValid ? i : -1;
+                    if (SuggestionButtons[i].IsValid) SuggestionButtons[i].Show(value[i][0], false);
+                }
+                ShowSuggestionAnimated(0);
             }
         }
 
@@ -82,7 +90,9 @@ namespace ValroBex.AR.UI
             if (isEditorMode)
                 return;
             
-            CreateExpandTween();
+            _sequenceExpand = CreateExpandTween();
+            _sequenceCollapse = CreateCollapseTween();
+            ButtonShowSuggestionUI.OnClickInteractable.AddListener(button => SwitchState());
             
             foreach (var suggestionBubble in SuggestionButtons)
             {

@@ -17,6 +17,7 @@ namespace ValroBex.AR.Platform
         protected override void StartComponent()
         {
             base.StartComponent();
+            ARSessionManager.Instance.ARSession.OnFrameUpdated += HandleOnFrameUpdated;
         }
 
         private void HandleOnFrameUpdated()

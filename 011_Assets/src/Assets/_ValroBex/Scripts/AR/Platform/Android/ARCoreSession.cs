@@ -171,7 +171,7 @@ namespace ValroBex.AR.Platform.Android
 
                         if (planeUpdated == cachedPlane)
                         {
-                            return;
+                            continue;
                         }
 
                         _cachedTrackedPlanes[nativePlane] = planeUpdated;

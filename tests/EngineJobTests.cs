@@ -21,7 +21,7 @@ namespace Tests
     {
         private static readonly Vector2 Tap = new Vector2(540, 960);
 
-        // One control on a screen-space-overlay canvas under an EventSystem with the AR input module, loaded as a scene.
+        // One control on a screen-space-overlay canvas beside an EventSystem with the AR input module, loaded as a scene.
         private static T Ui<T>(Action<T> wire = null) where T : Component
         {
             EngineHost.Reset();
@@ -31,12 +31,9 @@ namespace Tests
             var eventSystem = new GameObject("EventSystem");
             eventSystem.transform.SetParent(root.transform, false);
             eventSystem.AddComponent<EventSystem>();
-            // the drag delay runs on the wall clock: a slow machine must not turn a tap into a drag
-            eventSystem.AddComponent<ARInputModule>().DragStartDelay = 5f;
-            var canvas = new GameObject("Canvas");
-            canvas.transform.SetParent(root.transform, false);
-            canvas.AddComponent<RectTransform>().position = new Vector3(540, 960, 0); // as the scene holds it, over the screen
-            canvas.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
+            eventSystem.AddComponent<ARInputModule>().DragStartDelay = 5f; // wall clock: a slow frame is no drag
+            var canvas = LessonScene.Ui<Canvas>(root.transform, "Canvas", 540, 960, 1080, 1920); // as the scene holds it
+            canvas.renderMode = RenderMode.ScreenSpaceOverlay;
             var control = LessonScene.Ui<T>(canvas.transform, typeof(T).Name, Tap.x, Tap.y, 400, 150);
             wire?.Invoke(control);
             root.SetActive(true);
@@ -44,16 +41,8 @@ namespace Tests
             return control;
         }
 
-        private static void Near(Color expected, Color actual)
-        {
-            Assert.Equal(expected.r, actual.r, 3);
-            Assert.Equal(expected.g, actual.g, 3);
-            Assert.Equal(expected.b, actual.b, 3);
-            Assert.Equal(expected.a, actual.a, 3);
-        }
-
         [Fact]
-        public void TapClicksTheButtonAndMovesItsColourToPressThenHoverButAHoldIsADrag()
+        public void TapClicksButtonWithColourTransitionButAHoldIsADrag()
         {
             var button = Ui<UIButton>(b =>
             {
@@ -68,12 +57,10 @@ namespace Tests
             EngineHost.Run(0.1f);
             Assert.InRange(button.BackgroundImage.Color.r, button.ColorPress.r + 0.05f, 0.95f);
             EngineHost.Run(0.15f);
-            Near(button.ColorPress, button.BackgroundImage.Color);
-            Assert.Equal(0, clicks);
+            Assert.Equal((0, button.ColorPress.ToString()), (clicks, button.BackgroundImage.Color.ToString()));
             EngineHost.PointerUp(Tap);
             EngineHost.Run(0.25f);
-            Assert.Equal(1, clicks);
-            Near(button.ColorHover, button.BackgroundImage.Color);
+            Assert.Equal((1, button.ColorHover.ToString()), (clicks, button.BackgroundImage.Color.ToString()));
 
             UnityEngine.Object.FindObjectOfType<ARInputModule>().DragStartDelay = 0.2f;
             EngineHost.Pace = 1;
@@ -90,16 +77,11 @@ namespace Tests
             var button = Ui<UIButton>();
             button.IsInteractable = false;
             var events = new List<string>();
-            button.OnEnterNotInteractable.AddListener(_ => events.Add("enter"));
-            button.OnDownNotInteractable.AddListener(_ => events.Add("down"));
-            button.OnClickNotInteractable.AddListener(_ => events.Add("click"));
-            button.OnUpNotInteractable.AddListener(_ => events.Add("up"));
-            button.OnExitNotInteractable.AddListener(_ => events.Add("exit"));
-            button.OnEnterInteractable.AddListener(_ => events.Add("ENTER"));
-            button.OnDownInteractable.AddListener(_ => events.Add("DOWN"));
-            button.OnClickInteractable.AddListener(_ => events.Add("CLICK"));
-            button.OnUpInteractable.AddListener(_ => events.Add("UP"));
-            button.OnExitInteractable.AddListener(_ => events.Add("EXIT"));
+            foreach (var (e, name) in new[] { (button.OnEnterNotInteractable, "enter"), (button.OnDownNotInteractable, "down"),
+                (button.OnClickNotInteractable, "click"), (button.OnUpNotInteractable, "up"), (button.OnExitNotInteractable, "exit"),
+                (button.OnEnterInteractable, "ENTER"), (button.OnDownInteractable, "DOWN"), (button.OnClickInteractable, "CLICK"),
+                (button.OnUpInteractable, "UP"), (button.OnExitInteractable, "EXIT") })
+                e.AddListener(_ => events.Add(name));
 
             EngineHost.PointerDown(Tap);
             EngineHost.PointerUp(Tap);
@@ -116,17 +98,13 @@ namespace Tests
             var faded = 0;
             view.FadeOutAnimation(0.5f, () => faded++);
             EngineHost.Run(0.25f);
-            Assert.InRange(view.Alpha, 0.05f, 0.95f);
-            Assert.Equal(0, faded);
+            Assert.Equal((true, 0), (view.Alpha > 0.05f && view.Alpha < 0.95f, faded));
             EngineHost.Run(0.3f);
-            Assert.Equal(0f, view.Alpha);
-            Assert.False(view.RaycastTarget);
-            Assert.Equal(1, faded);
+            Assert.Equal((0f, false, 1), (view.Alpha, view.RaycastTarget, faded));
 
             view.FadeInAnimation();
             EngineHost.Run(0.4f);
-            Assert.Equal(1f, view.Alpha);
-            Assert.True(view.RaycastTarget);
+            Assert.Equal((1f, true), (view.Alpha, view.RaycastTarget));
 
             view.FadeOutAnimation(0);
             EngineHost.Frame();
@@ -137,18 +115,15 @@ namespace Tests
         {
             int rate = 16000, samples = (int)(rate * seconds);
             string path = Path.Combine(folder, name);
-            using (var writer = new BinaryWriter(File.Create(path)))
-            {
-                writer.Write("RIFF"u8); writer.Write(36 + samples * 2); writer.Write("WAVEfmt "u8); writer.Write(16);
-                writer.Write((short)1); writer.Write((short)1); writer.Write(rate); writer.Write(rate * 2);
-                writer.Write((short)2); writer.Write((short)16); writer.Write("data"u8); writer.Write(samples * 2);
-                for (int i = 0; i < samples; i++) writer.Write((short)(Math.Sin(i * 0.1) * 8000));
-            }
+            using var w = new BinaryWriter(File.Create(path));
+            w.Write("RIFF"u8); w.Write(36 + samples * 2); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
+            w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(samples * 2);
+            for (int i = 0; i < samples; i++) w.Write((short)(Math.Sin(i * 0.1) * 8000));
             return path;
         }
 
         [Fact]
-        public void AudioPlayerPlaysTheItemsInOrderForTheirLengthAndSkipsOneWithoutAudio()
+        public void AudioPlayerPlaysItemsInOrderForTheirLengthSkippingOneWithoutAudio()
         {
             EngineHost.Reset();
             EngineHost.Pace = 0.05f;
@@ -161,7 +136,7 @@ namespace Tests
             };
             var player = new AudioPlayer(new GameObject("Audio").AddComponent<EAudioSource>());
             var events = new List<string>();
-            var times = new List<float>();
+            var times = new List<float>(); // engine time at each item's start and end
             player.OnAudioPlayerDidStartPlayingOutputData += item => { events.Add("start " + item.OutputTextTarget); times.Add(Time.time); };
             player.OnAudioPlayerDidEndPlayingOutputData += item => { events.Add("end " + item.OutputTextTarget); times.Add(Time.time); };
             player.OnAudioPlayerDidEndPlaying += flags => events.Add("done " + flags);
@@ -177,12 +152,12 @@ namespace Tests
         }
 
         [Fact]
-        public void TimingHandlerCallsOnTheMainThreadInsideFramesUntilStopped()
+        public void TimingHandlerCallsInsideFramesUntilStopped()
         {
             EngineHost.Reset();
             EngineHost.Pace = 1; // TimingHandler waits on the wall clock
             int testThread = Environment.CurrentManagedThreadId, delayed = 0, stopped = 0, ticks = 0;
-            var offFrame = false;
+            var offFrame = false; // a call outside a frame or off the test (main) thread
             Action count(Action add) => () =>
             {
                 offFrame |= SynchronizationContext.Current != EngineHost.MainContext || Environment.CurrentManagedThreadId != testThread;
@@ -207,8 +182,7 @@ namespace Tests
             EngineHost.Run(0.7f);
 
             Assert.Equal((1, 0, ticksAtStop), (delayed, stopped, ticks));
-            Assert.False(toStop.IsRunning);
-            Assert.False(offFrame);
+            Assert.Equal((false, false), (toStop.IsRunning, offFrame));
         }
     }
 }

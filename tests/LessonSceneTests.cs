@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using Player;
 using UnityEngine;
 using ValroBex.AR.SceneManager;
+using ValroBex.Core.UI.Popups;
 using Xunit;
 
 namespace Tests
@@ -35,6 +36,31 @@ namespace Tests
             Assert.Equal(2, Count("VibrationGenerator.play(UnityPlayer.currentActivity, 7)"));
             Assert.Equal(2, Count("sendAnalyticsMessage(10,"));
             Assert.Equal(1, Count("sendCompleteMessage(lesson, 1, 1,"));
+            Assert.Equal(1, Count("finishUnity(0)"));
+        }
+            [Fact]
+        public void ExampleBotAdvancesOnAMatchFallsBackOtherwiseAndEndsWithItsOutro()
+        {
+            var manager = Open("host-bot.json");
+            SceneRun.PlaceFemale(manager);
+
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<MicrophonePermissionPopup>()?.RaycastTarget == true);
+            SceneRun.Tap(LessonScene.ButtonContinue);
+            RunUntil(() => Count("startVoiceRecorder") == 1);
+            Assert.Equal("My name is Anna.", manager.SuggestionBar.SuggestionButtons[0].LabelTarget.Text);
+            foreach (var answer in new[] { "my name is Anna", "blue", "i am fine" })
+            {
+                var listened = Count("startVoiceRecorder");
+                AndroidHost.Say(answer);
+                RunUntil(() => Count("startVoiceRecorder") == listened + 1);
+            }
+            Assert.Equal("Yes, I do.", manager.SuggestionBar.SuggestionButtons[0].LabelTarget.Text);
+            AndroidHost.Say("yes i do");
+            RunUntil(() => Count("finishUnity") == 1);
+
+            Assert.Equal(1, Count("VibrationGenerator.play(UnityPlayer.currentActivity, 3)"));
+            Assert.Equal(4, Count("sendAnalyticsMessage(10,"));
+            Assert.Equal(1, Count("sendCompleteMessage(bot, 0, 1,"));
             Assert.Equal(1, Count("finishUnity(0)"));
         }
     }

@@ -31,8 +31,13 @@ namespace Tests
         public static void PlaceFemale(ARLessonSceneManager manager)
         {
             RunUntil(() => manager.Female.transform.Find("PlaceQuad").gameObject.activeSelf);
-            EngineHost.PointerDown(LessonScene.PlaceTap);
-            EngineHost.PointerUp(LessonScene.PlaceTap);
+            Tap(LessonScene.PlaceTap);
+        }
+
+        public static void Tap(Vector2 position)
+        {
+            EngineHost.PointerDown(position);
+            EngineHost.PointerUp(position);
         }
 
     }

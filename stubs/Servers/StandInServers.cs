@@ -13,6 +13,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json.Linq;
@@ -47,6 +48,8 @@ namespace Stubs.Servers
         /// <summary>What the Google and Nuance recognizers answer (default: "transcript" of servers.json).</summary>
         public static string Transcript { get; set; }
         public static Action<string> Log = Console.WriteLine;
+        /// <summary>How long the chatbot takes to answer (a slow network).</summary>
+        public static TimeSpan ChatbotDelay { get; set; }
         public static readonly ConcurrentQueue<Request> Requests = new ConcurrentQueue<Request>();
 
         /// <summary>Starts the server on a free port; returns the value of each address setting (env var name → URL),
@@ -146,7 +149,11 @@ namespace Stubs.Servers
             if (Is(LessonsPath + "/lessons/", "GET")) return LessonResource(p.Substring(LessonsPath.Length + 9));
             if (Is(LessonsPath + "/bots/", "GET")) return BotResource(p.Substring(LessonsPath.Length + 6));
             if (Is("/files/", "GET")) return DataFile(Uri.UnescapeDataString(p.Substring(7)));
-            if (Is(ChatbotPath, "POST")) return Chatbot(p.Substring(ChatbotPath.Length), r);
+            if (Is(ChatbotPath, "POST"))
+            {
+                Thread.Sleep(ChatbotDelay);
+                return Chatbot(p.Substring(ChatbotPath.Length), r);
+            }
             if (Is(GooglePath, "POST")) return GoogleRecognize(r.Body);
             if (Is(NuanceAsrPath, "POST")) return Text(200, r.Body.Length == 0 || string.IsNullOrEmpty(Transcript) ? "" : Transcript + "\n");
             if (Is(NuanceTtsPath, "POST")) return Synthesize(Encoding.UTF8.GetString(r.Body), r.Query["rate"]);

@@ -5,10 +5,12 @@ using ValroBex.AR.UI;
 using ValroBex.BelviFen.Analytics;
 using ValroBex.BelviFen.Lesson;
 using ValroBex.BelviFen.Lesson.Quiz;
+using ValroBex.BelviFen.Popups;
 using ValroBex.BelviFen.UI;
 using ValroBex.Core;
 using ValroBex.Core.Factory;
 using ValroBex.Core.Lesson;
+using ValroBex.Core.Networking;
 using ValroBex.Core.Models.Output;
 using ValroBex.Core.Permissions;
 using ValroBex.Core.SpeechRecognition;
@@ -40,12 +42,17 @@ namespace ValroBex.AR.SceneManager
 
         public SuggestionBar SuggestionBar;
 
+        public QuitPopup QuitPopup;
+
+        public FreeExperiencePopup FreeExperiencePopup;
+
         private AbstractLesson _lesson;
         private AbstractSpeechRecognizer _speechRecognizer;
         private GameObject _spawnedObject;
         private bool _shouldContinueAfterOutput;
         private bool _isSurfaceFound;
         private bool _isScanning;
+        private ConnectionLostPopup _connectionLostPopup;
 
         #endregion
 
@@ -59,6 +66,43 @@ namespace ValroBex.AR.SceneManager
             Female.AudioPlayer.OnAudioPlayerDidEndPlaying += HandleOutputDidEnd;
             Female.FemaleDidSpawn += HandleFemaleDidSpawn;
             ARSessionManager.Instance.ARSession.OnPlaneAdded += HandlePlaneAdded;
+            ConnectionChecker.OnConnectionLost += HandleConnectionLost;
+            ConnectionChecker.OnConnectionEstablished += HandleConnectionEstablished;
+            ConnectionChecker.StartChecking();
+            NetworkManager.OnReachabilityChanged += reachability => DebugHelper.Log($"Network reachability changed to {reachability}", LOG_LESSON_SUBTYPE_NAME);
+            InputModule.OnSystemBack += () => QuitPopup.FadeInAnimation();
+            QuitPopup.ButtonQuit.OnClickInteractable.AddListener(button => AutoMonoSingleton<UnitySessionManager>.Instance.StopSession(0));
+            RequestCameraAndLoadLesson();
+        }
+
+        protected override void DestroyComponent()
+        {
+            base.DestroyComponent();
+            ConnectionChecker.StopChecking();
+            ConnectionChecker.OnConnectionLost -= HandleConnectionLost;
+            ConnectionChecker.OnConnectionEstablished -= HandleConnectionEstablished;
+        }
+
+        private void HandleConnectionLost()
+        {
+            _connectionLostPopup = PopupManager.Instance.GetConnectionLostPopup();
+        }
+
+        private void HandleConnectionEstablished()
+        {
+            _connectionLostPopup?.FadeOutAnimation();
+        }
+
+        private async void RequestCameraAndLoadLesson()
+        {
+            if (!PermissionHelper.IsPermissionGranted(PermissionType.Camera))
+            {
+                // The popup fades out once the host grants the camera
+                var popup = PopupManager.Instance.GetCameraPermissionPopup();
+                await new WaitUntil(() => popup.RaycastTarget);
+                await new WaitUntil(() => !popup.RaycastTarget);
+            }
+
             LoadLesson();
         }
 
@@ -72,9 +116,16 @@ namespace ValroBex.AR.SceneManager
                     ? (AbstractLesson)await LessonFactory.GetChatBot(lessonSettings.LessonId, UserSettingsHelper.MotherLanguage, UserSettingsHelper.TargetLanguage, UserSettingsHelper.AuthKey, UserSettingsHelper.UserAgent)
                     : await LessonFactory.GetLesson(lessonSettings.LessonId, UserSettingsHelper.MotherLanguage, UserSettingsHelper.TargetLanguage, UserSettingsHelper.AuthKey, downloads, false, UserSettingsHelper.UserAgent);
             }
-            catch (LessonFactory.LessonException exception)
+            catch (LessonFactory.LessonNotAvailable exception)
             {
-                DebugHelper.LogError($"Lesson {exception.LessonId} can't be played: {exception.GetType().Name}", LOG_LESSON_SUBTYPE_NAME);
+                DebugHelper.Log($"Lesson {exception.LessonId} is not available.", LOG_LESSON_SUBTYPE_NAME);
+                FreeExperiencePopup.Exeption = exception;
+                FreeExperiencePopup.FadeInAnimation();
+                return;
+            }
+            catch (LessonFactory.LessonNotFound exception)
+            {
+                DebugHelper.LogError($"Lesson {exception.LessonId} was not found.", LOG_LESSON_SUBTYPE_NAME);
                 AutoMonoSingleton<UnitySessionManager>.Instance.StopSession(404);
                 return;
             }
@@ -140,6 +191,7 @@ namespace ValroBex.AR.SceneManager
         private void HandleFemaleDidSpawn()
         {
             DebugHelper.Log($"Starting lesson {_lesson.LessonID}", LOG_LESSON_SUBTYPE_NAME);
+            ARSessionManager.Instance.HidePlanes();
             if (_lesson is ChatBotLesson chatBotLesson)
             {
                 chatBotLesson.OnChatbotLessonDidFinishIntro += lesson => lesson.StartChatBot();

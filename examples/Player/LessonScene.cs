@@ -11,6 +11,7 @@ using ValroBex.AR.Platform;
 using ValroBex.AR.SceneManager;
 using ValroBex.AR.UI;
 using ValroBex.BelviFen.Cloths;
+using ValroBex.BelviFen.Popups;
 using ValroBex.BelviFen.UI;
 using ValroBex.Core.InputSystem.Components.UI;
 using ValroBex.Core.InputSystem.Components.UI.Selectables;
@@ -26,6 +27,8 @@ namespace Player
         // Where the buttons are on the 1080x1920 screen (pixels from the bottom left), for `tap X Y`.
         public static readonly Vector2 ButtonContinue = new Vector2(540, 300);
         public static readonly Vector2 PlaceTap = new Vector2(540, 480);
+        public static readonly Vector2 ButtonCancel = new Vector2(300, 300);
+        public static readonly Vector2 ButtonQuit = new Vector2(780, 300);
         public static readonly Vector2 ButtonShowSuggestions = new Vector2(540, 880);
         public static readonly Vector2[] Suggestions = { new Vector2(540, 760), new Vector2(540, 620) };
 
@@ -73,6 +76,7 @@ namespace Player
             manager.Female = female;
             manager.ImageBlackScreen = Ui<UIImage>(_canvas, "ImageBlackScreen", 540, 960, 1080, 1920);
             manager.DownloadProgressView = Ui<DownloadProgressView>(_canvas, "DownloadProgressView", 540, 960, 800, 200);
+            manager.DownloadProgressView.GetComponent<CanvasGroup>().alpha = 0;
             Set(manager.DownloadProgressView, "_progressLabel", Ui<UILabel>(manager.DownloadProgressView.transform, "Label", 540, 960, 800, 100));
             manager.ScanPopup = Ui<ScanPopup>(_canvas, "ScanPopup", 540, 960, 1080, 1920);
             manager.ScanPopup.ButtonContinue = Button(manager.ScanPopup.transform, "ButtonContinue", ButtonContinue);
@@ -83,7 +87,15 @@ namespace Player
             var mapper = new PopupMapper();
             mapper.PopupDictionary.Add("MicrophonePermission", PopupPrefab<MicrophonePermissionPopup>("MicrophonePermission"));
             mapper.PopupDictionary.Add("CameraPermission", PopupPrefab<CameraPermissionPopup>("CameraPermission"));
+            mapper.PopupDictionary.Add("ConnectionLostPopup", ConnectionLostPrefab("ConnectionLostPopup"));
+            mapper.PopupDictionary.Add("ConnectionLostPopupNewLayout", ConnectionLostPrefab("ConnectionLostPopupNewLayout"));
             Set(popups, "_popupMapper", mapper);
+
+            manager.QuitPopup = Ui<QuitPopup>(_canvas, "QuitPopup", 540, 960, 1080, 1920);
+            manager.QuitPopup.ButtonCancel = Button(manager.QuitPopup.transform, "ButtonCancel", ButtonCancel);
+            manager.QuitPopup.ButtonQuit = Button(manager.QuitPopup.transform, "ButtonQuit", ButtonQuit);
+            manager.FreeExperiencePopup = Ui<FreeExperiencePopup>(_canvas, "FreeExperiencePopup", 540, 960, 1080, 1920);
+            manager.FreeExperiencePopup.ButtonContinue = Button(manager.FreeExperiencePopup.transform, "ButtonContinue", ButtonContinue);
 
             root.SetActive(true);
             return manager;
@@ -101,7 +113,7 @@ namespace Player
             body.AddComponent<SkinnedMeshRenderer>();
             Child(body.transform, "Casual").AddComponent<OutfitComponent>();
             Child(gameObject.transform, "Hologram").AddComponent<ARSceneObject>();
-            Child(gameObject.transform, "PlaceQuad").AddComponent<BoxCollider>().size = new Vector3(1.5f, 0.05f, 1.5f);
+            Child(gameObject.transform, "PlaceQuad").AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.05f, 0.8f);
             Child(gameObject.transform, "SpawnEffect").AddComponent<SpawnEffect>();
 
             var bubble = Ui<AssistantSpeechBubble>(_canvas, "SpeechBubble", 540, 1600, 900, 300);
@@ -127,6 +139,7 @@ namespace Player
             bar.EmptyLayoutElement = Child(bar.transform, "Empty").AddComponent<LayoutElement>();
             bar.SuggestionUI = Ui<UIView>(bar.transform, "SuggestionUI", 540, 690, 900, 300);
             bar.SuggestionUI.gameObject.AddComponent<VerticalLayoutGroup>();
+            bar.SuggestionUI.GetComponent<CanvasGroup>().alpha = 0;
             for (var i = 0; i < Suggestions.Length; i++)
             {
                 var row = Ui<RectTransform>(bar.SuggestionUI.transform, "Row" + i, Suggestions[i].x, Suggestions[i].y, 900, 120);
@@ -143,6 +156,18 @@ namespace Player
         {
             var popup = Ui<T>(_prefabs, name, 540, 960, 1080, 1920);
             popup.ButtonOK = Button(popup.transform, "ButtonOK", ButtonContinue);
+            return popup.gameObject;
+        }
+
+        private static GameObject ConnectionLostPrefab(string name)
+        {
+            var popup = PopupPrefab<ConnectionLostPopup>(name).GetComponent<ConnectionLostPopup>();
+            popup.ImageCrossLine = Ui<UIImage>(popup.transform, "ImageCrossLine", 540, 1100, 200, 20);
+            popup.WifiWaves = new UIImage[3];
+            for (var i = 0; i < popup.WifiWaves.Length; i++)
+            {
+                popup.WifiWaves[i] = Ui<UIImage>(popup.transform, "WifiWave" + i, 540, 1000 + i * 60, 100 + i * 80, 40);
+            }
             return popup.gameObject;
         }
 

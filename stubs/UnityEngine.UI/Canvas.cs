@@ -58,7 +58,8 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
+        private RenderMode _renderMode;
+        public RenderMode renderMode { get => _renderMode; set { _renderMode = value; DriveRootRect(); } }
         public int sortingOrder { get; set; }
         public Camera worldCamera { get; set; }
 

@@ -79,6 +79,7 @@ namespace ValroBex.SpeechRecognition
             IsStarted = true;
             _wasOverThreshold = false;
             _preThresholdAudioBuffer = new Queue<byte[]>(MAXIMUM_AUDIO_BUFFER_SIZE);
+            SpeechRecognitionRequester.ExpectedOutputs = expectedOutputs;
 
             VoiceRecorder.StartRecording();
 

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Stubs.Servers;
+using UnityEngine;
+using ValroBex.Foundation;
+using ValroBex.SpeechRecognition;
+using ValroBex.SpeechRecognition.WebRequesters;
+using ValroBex.SpeechSynthesizing;
+using Xunit;
+
+namespace Tests
+{
+    // The speech libraries beside the app: recognition of what the microphone hears, and synthesis, against the stand-in servers.
+    public class SpeechTests
+    {
+        private const int Chunk = 16000 / 30; // samples the recorder reads per frame
+
+        private static void Begin()
+        {
+            EngineHost.Reset();
+            EngineHost.Pace = 0.05f;
+            if (StandInServers.BaseUrl == null) StandInServers.Start(SceneRun.DataFolder());
+            while (StandInServers.Requests.TryDequeue(out _)) { }
+        }
+
+        private static SpeechRecognizer Listen(string wav, List<string> events)
+        {
+            Begin();
+            Microphone.HostInputFile = wav;
+            var recognizer = new SpeechRecognizer(new ValroBex.VoiceRecorder.UnityVoiceRecorder(),
+                new GoogleSpeechRecognitionRequester(Language.BritishEnglish, new SpeechRecognitionCredentials("id", "key"))) { Threshold = 50 };
+            recognizer.OnResult += (_, text, final) => events.Add("result " + text);
+            recognizer.OnError += (_, error) => events.Add("error");
+            recognizer.OnCancel += _ => events.Add("cancel");
+            recognizer.Start(new List<string> { "the car is red" });
+            return recognizer;
+        }
+
+        // seconds of silence, of a tone, of silence (16 kHz mono PCM16)
+        private static string Wav(params float[] seconds)
+        {
+            var samples = new List<short>();
+            for (var part = 0; part < seconds.Length; part++)
+                for (var i = 0; i < (int)(seconds[part] * 16000); i++)
+                    samples.Add((short)(part % 2 == 1 ? 12000 * Math.Cos(2 * Math.PI * 300 * i / 16000) : 0));
+            var path = Path.Combine(Path.GetTempPath(), "speech-" + Guid.NewGuid().ToString("N") + ".wav");
+            using (var w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write("RIFF".ToCharArray()); w.Write(36 + samples.Count * 2); w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(16000); w.Write(32000); w.Write((short)2); w.Write((short)16);
+                w.Write("data".ToCharArray()); w.Write(samples.Count * 2);
+                samples.ForEach(w.Write);
+            }
+            return path;
+        }
+
+        [Fact]
+        public void SpeechBetweenSilencesIsRecognizedWithTheSilenceBeforeItFirst()
+        {
+            var events = new List<string>();
+            Listen(Wav(3, 1, 3), events);
+            Assert.True(EngineHost.RunUntil(() => events.Count > 0, 60));
+
+            Assert.Equal(new[] { "result The car is red" }, events);
+            var body = JObject.Parse(System.Text.Encoding.UTF8.GetString(StandInServers.Requests.Single(r => r.Path.Contains("speech:recognize")).Body));
+            Assert.Equal("LINEAR16", (string)body["config"]["encoding"]);
+            Assert.Equal("en-GB", (string)body["config"]["languageCode"]);
+            Assert.Equal(16000, (int)body["config"]["sampleRateHertz"]);
+            Assert.Equal("the car is red", (string)body["config"]["speechContexts"]["phrases"][0]);
+            // only the last 60 chunks of the 3 s of silence before the voice are kept, and sent first
+            var audio = Convert.FromBase64String((string)body["audio"]["content"]);
+            var silenceBefore = Array.FindIndex(audio, b => b != 0) / 2;
+            Assert.InRange(silenceBefore, 59 * Chunk, 61 * Chunk);
+            Assert.True(audio.Length / 2 > silenceBefore + 15000);
+        }
+
+        [Fact]
+        public void OnlySilenceCancelsWithoutARequest()
+        {
+            var events = new List<string>();
+            var recognizer = Listen(Wav(4), events);
+            EngineHost.Run(3);
+            recognizer.Stop();
+            EngineHost.Run(1);
+
+            Assert.Equal(new[] { "cancel" }, events);
+            Assert.DoesNotContain(StandInServers.Requests, r => r.Path.Contains("speech:recognize"));
+        }
+
+        [Fact]
+        public void ARecognizeAnswerWithoutResultsIsAnError()
+        {
+            var events = new List<string>();
+            var transcript = StandInServers.Transcript;
+            StandInServers.Transcript = "";
+            try
+            {
+                Listen(Wav(0.5f, 1, 2), events);
+                Assert.True(EngineHost.RunUntil(() => events.Count > 0, 60));
+            }
+            finally
+            {
+                StandInServers.Transcript = transcript;
+            }
+            Assert.Equal(new[] { "error" }, events);
+        }
+
+        [Fact]
+        public void SynthesisGivesAClipOfTheServedLengthAndAnHttpErrorReachesOnError()
+        {
+            var results = new List<object>();
+            Begin();
+            var synthesizer = new NuanceSpeechSynthesizer("id", "key");
+            foreach (var text in new[] { "good morning to you", " " })
+            {
+                var operation = synthesizer.Synthesize(text, Language.German);
+                operation.OnCompleted += results.Add;
+                operation.OnError += results.Add;
+            }
+            Assert.True(EngineHost.RunUntil(() => results.Count == 2, 60));
+
+            var clip = results.OfType<AudioClip>().Single();
+            Assert.Equal(0.08f * 19, clip.length, 3);
+            Assert.Equal("HTTP/1.1 400 Bad Request", results.OfType<string>().Single());
+        }
+    }
+}

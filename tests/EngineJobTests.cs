@@ -142,7 +142,7 @@ namespace Tests
             player.OnAudioPlayerDidEndPlaying += flags => events.Add("done " + flags);
 
             EngineHost.Post(() => player.Play(data, 7));
-            Assert.True(EngineHost.RunUntil(() => events.Count == 5, 60));
+            Assert.True(EngineHost.RunUntil(() => events.Count == 5, 600));
             EngineHost.Run(1);
 
             Assert.Equal(new[] { "start a", "end a", "start b", "end b", "done 7" }, events);

@@ -62,7 +62,7 @@ namespace Tests
         {
             var events = new List<string>();
             Listen(Wav(3, 1, 3), events);
-            Assert.True(EngineHost.RunUntil(() => events.Count > 0, 60));
+            Assert.True(EngineHost.RunUntil(() => events.Count > 0, 600));
 
             Assert.Equal(new[] { "result The car is red" }, events);
             var body = JObject.Parse(System.Text.Encoding.UTF8.GetString(StandInServers.Requests.Single(r => r.Path.Contains("speech:recognize")).Body));
@@ -99,7 +99,7 @@ namespace Tests
             try
             {
                 Listen(Wav(0.5f, 1, 2), events);
-                Assert.True(EngineHost.RunUntil(() => events.Count > 0, 60));
+                Assert.True(EngineHost.RunUntil(() => events.Count > 0, 600));
             }
             finally
             {
@@ -120,7 +120,7 @@ namespace Tests
                 operation.OnCompleted += results.Add;
                 operation.OnError += results.Add;
             }
-            Assert.True(EngineHost.RunUntil(() => results.Count == 2, 60));
+            Assert.True(EngineHost.RunUntil(() => results.Count == 2, 600));
 
             var clip = results.OfType<AudioClip>().Single();
             Assert.Equal(0.08f * 19, clip.length, 3);

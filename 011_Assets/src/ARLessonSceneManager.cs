@@ -46,6 +46,8 @@ namespace ValroBex.AR.SceneManager
 
         public FreeExperiencePopup FreeExperiencePopup;
 
+        public ValroBex.UI.UITooltipView TooltipView;
+
         private AbstractLesson _lesson;
         private AbstractSpeechRecognizer _speechRecognizer;
         private GameObject _spawnedObject;
@@ -226,7 +228,17 @@ namespace ValroBex.AR.SceneManager
         {
             _speechRecognizer?.Dispose();
             _speechRecognizer = SpeechRecognizerFactory.SpeechRecognizerForLanguage(UserSettingsHelper.TargetLanguage);
-            _speechRecognizer.RecognizerDidRecognizeFinal = text => _lesson.Continue(text);
+            _speechRecognizer.RecognizerDidRecognizeFinal = text =>
+            {
+                if (_lesson.LessonType == LessonType.ChatBot)
+                {
+                    // The user's answer goes to the chat bot: blue dots until the Female prepares hers
+                    Female.SpeechBubble.ShowThinkingDots();
+                    Female.SpeechBubble.PlayBlueAnimation();
+                }
+
+                _lesson.Continue(text);
+            };
             _speechRecognizer.StartRecognition();
         }
 
@@ -241,10 +253,18 @@ namespace ValroBex.AR.SceneManager
             var assetBundle = await AssetBundleHelper.LoadAssetBundle(objectName);
             if (assetBundle == null) return;
 
+            var details = _spawnedObject ? _spawnedObject.GetComponent<ValroBex.Objects.DetailsManager>() : null;
+            if (details) details.HideDetails();
             if (_spawnedObject) Destroy(_spawnedObject);
             var position = Female.PositionWorld + Female.Transform.forward * 0.5f;
             _spawnedObject = Instantiate(assetBundle.LoadAsset<GameObject>(objectName), position, Female.Transform.rotation);
             DebugHelper.Log($"Spawned {objectName} at {position}", LOG_LESSON_SUBTYPE_NAME);
+
+            details = _spawnedObject.GetComponent<ValroBex.Objects.DetailsManager>();
+            if (!details) return;
+            details.SetTopTooltip(TooltipView);
+            await new WaitForEndOfFrame(); // its Start has run
+            details.ShowImageSprites();
         }
 
         public void lessonRequestsInputUI()

@@ -20,7 +20,7 @@ namespace Player
                 var visible = true;
                 for (var parent = view.transform; parent; parent = parent.parent)
                 {
-                    visible &= !parent.GetComponent<CanvasGroup>() || parent.GetComponent<CanvasGroup>().alpha > 0.5f;
+                    visible &= (!parent.GetComponent<CanvasGroup>() || parent.GetComponent<CanvasGroup>().alpha > 0.5f) && parent.localScale != Vector3.zero;
                 }
                 var state = view is UILabel label ? (visible ? label.Text ?? string.Empty : string.Empty) : visible ? "shown" : "hidden";
                 Shown.TryGetValue(view, out var last);

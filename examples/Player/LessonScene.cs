@@ -96,6 +96,8 @@ namespace Player
             manager.QuitPopup.ButtonQuit = Button(manager.QuitPopup.transform, "ButtonQuit", ButtonQuit);
             manager.FreeExperiencePopup = Ui<FreeExperiencePopup>(_canvas, "FreeExperiencePopup", 540, 960, 1080, 1920);
             manager.FreeExperiencePopup.ButtonContinue = Button(manager.FreeExperiencePopup.transform, "ButtonContinue", ButtonContinue);
+            DetailsPrefabs.Build(manager, _canvas);
+            SceneScripts.Build(root.transform, _canvas, manager);
 
             root.SetActive(true);
             return manager;

@@ -247,6 +247,8 @@ namespace DG.Tweening
     {
         private static readonly List<Tween> Tweens = new List<Tween>();
 
+        internal static void Clear() => Tweens.Clear();
+
         internal static void Register(Tween tween)
         {
             Tweens.Add(tween);

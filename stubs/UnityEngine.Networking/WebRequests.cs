@@ -255,6 +255,8 @@ namespace UnityEngine
         private static readonly Dictionary<string, List<Object>> Registered = new Dictionary<string, List<Object>>();
         private List<Object> _assets;
 
+        internal static void Clear() => Registered.Clear();
+
         // Host call: an asset a bundle of this name holds; a GameObject becomes a prefab asset (out of the scene).
         public static void Register(string bundleName, Object asset)
         {

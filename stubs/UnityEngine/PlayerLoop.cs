@@ -120,6 +120,8 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Resources.Clear();
+            AssetBundle.Clear();
+            DG.Tweening.DOTween.Clear();
         }
 
         public static void PointerDown(Vector2 screen) => Input.Enqueue(Input.Kind.Down, screen, KeyCode.None);

@@ -8,6 +8,12 @@ namespace ValroBex.Core.InputSystem.Controller
         [CanBeNull]
         public AbstractCursor Cursor { get; protected set; }
 
+        protected override void AwakeComponent()
+        {
+            base.AwakeComponent();
+            Cursor = GetComponentInChildren<AbstractCursor>();
+        }
+
         public abstract UnityEngine.Vector3 PositionPointing { get; }
         public abstract bool IsClickDown { get; }
         public abstract bool IsClickUp { get; }

@@ -1,0 +1,40 @@
+using System.Linq;
+using UnityEngine;
+using ValroBex.Objects;
+using ValroBex.SpawnObjects;
+using Xunit;
+
+namespace Tests
+{
+    // The details of the car the example lesson spawns: words from ObjectDetails.db, discovered by the camera's ray.
+    public class DetailsTests
+    {
+        [Fact]
+        public void CameraAtAnItemShowsItsDatabaseWordAndCountsItOnce()
+        {
+            var manager = SceneRun.Open("host-lesson.json");
+            SceneRun.PlaceFemale(manager);
+            DetailsManager details = null;
+            SceneRun.RunUntil(() => (details = Object.FindObjectOfType<DetailsManager>()) && manager.TooltipView.Alpha == 1);
+            var plays = 0;
+            details.AudioSource.AudioClipDidPlay += clip => plays++;
+            var door = details.DetailsItems.Single(item => item.Text == "Door");
+            var camera = Camera.main.transform;
+            var start = camera.position;
+
+            camera.position = door.transform.position - camera.forward * 0.6f;
+            SceneRun.RunUntil(() => plays == 2); // the word, then the success sound
+            camera.position = start;
+            SceneRun.RunUntil(() => door.GetComponentInChildren<ObjectNameLabel>().transform.localScale == Vector3.zero);
+            camera.position = door.transform.position - camera.forward * 0.6f;
+            SceneRun.RunUntil(() => plays == 3);
+            EngineHost.Run(2);
+
+            var label = door.GetComponentInChildren<ObjectNameLabel>();
+            Assert.Equal(("Door", "Tür"), (label.TargetLabel.Text, label.MotherLabel.Text));
+            Assert.Equal(3, plays);
+            Assert.Equal(new[] { door }, details.DetailsItems.Where(item => item.WasDiscovered));
+            Assert.Equal("Entdeckte Teile (1/3)", manager.TooltipView.Label.Text);
+        }
+    }
+}

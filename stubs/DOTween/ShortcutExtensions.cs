@@ -13,9 +13,6 @@ namespace DG.Tweening
         public static Tweener DOColor(this Graphic target, Color endValue, float duration) =>
             new ValueTweener<Color>(target, () => target.color, v => target.color = v, endValue, duration, Lerp.Col);
 
-        public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) =>
-            new ValueTweener<Vector3>(target, () => target.localScale, v => target.localScale = v, endValue, duration, Lerp.V3);
-
         public static Tweener DOScaleY(this Transform target, float endValue, float duration) =>
             new ValueTweener<float>(target, () => target.localScale.y, v =>
             {

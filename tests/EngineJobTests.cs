@@ -62,10 +62,10 @@ namespace Tests
             EngineHost.Run(0.25f);
             Assert.Equal((1, button.ColorHover.ToString()), (clicks, button.BackgroundImage.Color.ToString()));
 
-            UnityEngine.Object.FindObjectOfType<ARInputModule>().DragStartDelay = 0.2f;
+            UnityEngine.Object.FindObjectOfType<ARInputModule>().DragStartDelay = 0.1f;
             EngineHost.Pace = 1;
             EngineHost.PointerDown(Tap);
-            EngineHost.Run(0.5f);
+            EngineHost.Run(1.5f);
             EngineHost.PointerUp(Tap);
             EngineHost.Run(0.1f);
             Assert.Equal(1, clicks);

@@ -52,13 +52,6 @@ namespace GoogleARCore
             Planes.Remove(id);
         }
 
-        // The plane merges into another one: it stays in All, Stopped, with SubsumedBy set.
-        public static void SubsumePlane(string id, string byId)
-        {
-            if (Planes.TryGetValue(id, out TrackedPlane plane) && Planes.TryGetValue(byId, out TrackedPlane by))
-                plane.PendingSubsumedBy = by;
-        }
-
         public static void SetPoints(IEnumerable<Vector3> points)
         {
             PendingPoints.Clear();

@@ -11,8 +11,6 @@ namespace GoogleARCore
 {
     public enum SessionStatus { None, Initializing, Tracking, LostTracking, NotTracking, FatalError, ErrorPermissionNotGranted }
 
-    public enum TrackingState { Tracking, Paused, Stopped }
-
     public enum TrackableQueryFilter { All, New, Updated }
 
     public enum LightEstimateState { NotValid, Valid }
@@ -62,10 +60,7 @@ namespace GoogleARCore
         public Material BackgroundMaterial;
     }
 
-    public abstract class Trackable
-    {
-        public TrackingState TrackingState { get; internal set; } = TrackingState.Tracking;
-    }
+    public abstract class Trackable { }
 
     public class TrackedPlane : Trackable
     {
@@ -75,14 +70,13 @@ namespace GoogleARCore
         private float _extentX, _extentZ, _pendingExtentX, _pendingExtentZ;
         private List<Vector3> _boundary = new List<Vector3>(), _pendingBoundary;
         internal bool PendingRemoved;
-        internal TrackedPlane PendingSubsumedBy;
 
         internal TrackedPlane(string id) { Id = id; }
 
         public Pose CenterPose => new Pose(_center, _rotation);
         public float ExtentX => _extentX;
         public float ExtentZ => _extentZ;
-        public TrackedPlane SubsumedBy { get; private set; }
+        public TrackedPlane SubsumedBy => null;
 
         public void GetBoundaryPolygon(List<Vector3> boundaryPolygonPoints)
         {
@@ -110,14 +104,12 @@ namespace GoogleARCore
         internal bool Commit()
         {
             bool changed = !_center.Equals(_pendingCenter) || !_rotation.Equals(_pendingRotation) || _extentX != _pendingExtentX ||
-                           _extentZ != _pendingExtentZ || !_boundary.SequenceEqual(_pendingBoundary) || SubsumedBy != PendingSubsumedBy;
+                           _extentZ != _pendingExtentZ || !_boundary.SequenceEqual(_pendingBoundary);
             _center = _pendingCenter;
             _rotation = _pendingRotation;
             _extentX = _pendingExtentX;
             _extentZ = _pendingExtentZ;
             _boundary = new List<Vector3>(_pendingBoundary);
-            SubsumedBy = PendingSubsumedBy;
-            if (SubsumedBy != null) TrackingState = TrackingState.Stopped;
             return changed;
         }
 

@@ -95,13 +95,6 @@ namespace UnityEngine
             }
         }
 
-        public static void SetPermission(string permission, bool granted, bool? rationale = null)
-        {
-            JObject state = PermissionState(permission);
-            state["granted"] = granted;
-            if (rationale.HasValue) state["rationale"] = rationale.Value;
-        }
-
         // The user says this: the listening recognizer hears it now, else the next one that starts.
         public static void Say(string text)
         {

@@ -44,7 +44,6 @@ namespace DG.Tweening
         internal virtual void Startup() { }
         internal abstract void Render(float easedT);
 
-        public bool IsActive() => !killed;
         public bool IsPlaying() => !killed && playing && !complete;
         public float Elapsed(bool includeLoops = true) => includeLoops ? elapsed : position;
 

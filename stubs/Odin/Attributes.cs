@@ -11,64 +11,49 @@ namespace Sirenix.OdinInspector
 
     public sealed class FoldoutGroupAttribute : OdinAttribute
     {
-        public string GroupName;
-        public bool Expanded;
         public float Order;
-        public FoldoutGroupAttribute(string groupName, float order = 0f) { GroupName = groupName; Order = order; }
-        public FoldoutGroupAttribute(string groupName, bool expanded, float order = 0f) : this(groupName, order) { Expanded = expanded; }
+        public FoldoutGroupAttribute(string groupName, float order = 0f) { Order = order; }
+        public FoldoutGroupAttribute(string groupName, bool expanded, float order = 0f) : this(groupName, order) { }
     }
 
     public sealed class ShowIfAttribute : OdinAttribute
     {
-        public string Condition;
-        public ShowIfAttribute(string condition) { Condition = condition; }
+        public ShowIfAttribute(string condition) { }
     }
 
     public sealed class InfoBoxAttribute : OdinAttribute
     {
-        public string Message;
-        public InfoMessageType InfoMessageType;
-        public InfoBoxAttribute(string message, InfoMessageType infoMessageType = InfoMessageType.Info)
-        {
-            Message = message;
-            InfoMessageType = infoMessageType;
-        }
+        public InfoBoxAttribute(string message, InfoMessageType infoMessageType = InfoMessageType.Info) { }
     }
 
     public sealed class RequiredAttribute : OdinAttribute
     {
-        public string ErrorMessage;
-        public RequiredAttribute(string errorMessage = null) { ErrorMessage = errorMessage; }
+        public RequiredAttribute(string errorMessage = null) { }
     }
 
     public sealed class TitleAttribute : OdinAttribute
     {
-        public string Title;
-        public TitleAttribute(string title) { Title = title; }
+        public TitleAttribute(string title) { }
     }
 
     public sealed class ButtonAttribute : OdinAttribute
     {
-        public string Name;
-        public ButtonAttribute(string name = null) { Name = name; }
+        public ButtonAttribute(string name = null) { }
     }
 
     public sealed class MinValueAttribute : OdinAttribute
     {
-        public double MinValue;
-        public MinValueAttribute(double minValue) { MinValue = minValue; }
+        public MinValueAttribute(double minValue) { }
     }
 
     public sealed class MaxValueAttribute : OdinAttribute
     {
-        public double MaxValue;
-        public MaxValueAttribute(double maxValue) { MaxValue = maxValue; }
+        public MaxValueAttribute(double maxValue) { }
     }
 
     public sealed class MultiLinePropertyAttribute : OdinAttribute
     {
-        public int Lines;
-        public MultiLinePropertyAttribute(int lines = 3) { Lines = lines; }
+        public MultiLinePropertyAttribute(int lines = 3) { }
     }
 
     public sealed class ShowInInspectorAttribute : OdinAttribute { }

@@ -7,9 +7,7 @@ namespace U3D.Threading
 {
     public static class Dispatcher
     {
-        private static bool _initialized;
-
-        public static void Initialize() => _initialized = true;
+        public static void Initialize() { }
     }
 }
 

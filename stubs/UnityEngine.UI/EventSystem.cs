@@ -20,9 +20,7 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public bool used { get; private set; }
-        public void Use() => used = true;
-        public virtual void Reset() => used = false;
+        public virtual void Reset() { }
     }
 
     public class PointerEventData : BaseEventData
@@ -37,12 +35,8 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject;
         public float distance;      // along the camera ray; 0 for screen-space-overlay graphics
-        public int index;           // position in the sorted result list
         public int depth;           // drawing order inside its canvas (later = on top); -1 for world objects
         public int sortingOrder;    // its canvas's sortingOrder
-        public Vector3 worldPosition, worldNormal;
-        public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
     }
 
     public static class ExecuteEvents

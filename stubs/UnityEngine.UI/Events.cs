@@ -14,8 +14,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<TAction> _listeners;
         private List<TAction> Listeners => _listeners ??= new List<TAction>();
         public void AddListener(TAction call) => Listeners.Add(call);
-        public void RemoveListener(TAction call) => Listeners.Remove(call);
-        public void RemoveAllListeners() => Listeners.Clear();
         // a snapshot: listeners added or removed while invoking take effect on the next Invoke
         protected TAction[] Calls => Listeners.ToArray();
     }

@@ -48,8 +48,7 @@ namespace UnityEngine.EventSystems
                         Tier = 1, Group = hit.distance, CanvasIndex = -1,
                         Result = new RaycastResult
                         {
-                            gameObject = hit.collider.gameObject, distance = hit.distance, depth = -1,
-                            worldPosition = hit.point, worldNormal = hit.normal, screenPosition = screen
+                            gameObject = hit.collider.gameObject, distance = hit.distance, depth = -1
                         }
                     });
                 }
@@ -64,12 +63,7 @@ namespace UnityEngine.EventSystems
                 if (r == 0) r = b.Result.depth.CompareTo(a.Result.depth);
                 return r != 0 ? r : a.Seq.CompareTo(b.Seq);
             });
-            foreach (var c in found)
-            {
-                var result = c.Result;
-                result.index = raycastResults.Count;
-                raycastResults.Add(result);
-            }
+            foreach (var c in found) raycastResults.Add(c.Result);
         }
 
         private static void CollectGraphics(Transform t, Canvas canvas, bool overlay, Ray ray, Vector2 screen,
@@ -80,7 +74,7 @@ namespace UnityEngine.EventSystems
             if (graphic && graphic.isActiveAndEnabled)
             {
                 depth++;
-                if (graphic.raycastTarget && t is RectTransform rt && HitRect(rt, overlay, ray, screen, out Vector3 point, out Vector3 normal, out float distance)
+                if (graphic.raycastTarget && t is RectTransform rt && HitRect(rt, overlay, ray, screen, out float distance)
                     && GroupsLetThrough(t))
                 {
                     found.Add(new Candidate
@@ -88,8 +82,7 @@ namespace UnityEngine.EventSystems
                         Tier = overlay ? 0 : 1, CanvasIndex = canvasIndex,
                         Result = new RaycastResult
                         {
-                            gameObject = t.gameObject, distance = distance, depth = depth, sortingOrder = canvas.sortingOrder,
-                            worldPosition = point, worldNormal = normal, screenPosition = screen
+                            gameObject = t.gameObject, distance = distance, depth = depth, sortingOrder = canvas.sortingOrder
                         }
                     });
                 }
@@ -98,29 +91,27 @@ namespace UnityEngine.EventSystems
         }
 
         // the rectangle's corners in world space make a parallelogram; overlay: compared in screen pixels
-        private static bool HitRect(RectTransform rt, bool overlay, Ray ray, Vector2 screen, out Vector3 point, out Vector3 normal, out float distance)
+        private static bool HitRect(RectTransform rt, bool overlay, Ray ray, Vector2 screen, out float distance)
         {
             Rect r = rt.rect;
             Vector3 c0 = rt.TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
             Vector3 c1 = rt.TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
             Vector3 c3 = rt.TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
             distance = 0f;
+            Vector3 point;
             if (overlay)
             {
                 c0.z = c1.z = c3.z = 0f;
                 point = new Vector3(screen.x, screen.y, 0f);
-                normal = new Vector3(0f, 0f, -1f);
             }
             else
             {
-                normal = Vector3.Cross(c3 - c0, c1 - c0).normalized;
+                Vector3 normal = Vector3.Cross(c3 - c0, c1 - c0).normalized;
                 float denom = Vector3.Dot(ray.direction, normal);
-                point = Vector3.zero;
                 if (Mathf.Abs(denom) < 1e-6f) return false;
                 distance = Vector3.Dot(c0 - ray.origin, normal) / denom;
                 if (distance < 0f) return false;
                 point = ray.origin + ray.direction * distance;
-                if (denom > 0f) normal = -normal;
             }
             Vector3 e1 = c1 - c0, e2 = c3 - c0, d = point - c0;
             float a = Vector3.Dot(e1, e1), b = Vector3.Dot(e1, e2), c = Vector3.Dot(e2, e2);

@@ -109,17 +109,13 @@ namespace UnityEngine
                 if (tmin > tmax) return false;
             }
             if (axis < 0 || tmin < 0 || tmin > maxDistance) return false;
-            float sign = -Math.Sign(axis == 0 ? d.x : axis == 1 ? d.y : d.z);
-            Vector3 n = axis == 0 ? new Vector3(sign, 0, 0) : axis == 1 ? new Vector3(0, sign, 0) : new Vector3(0, 0, sign);
-            hit = new RaycastHit { point = ray.GetPoint(tmin), distance = tmin, normal = (transform.rotation * n).normalized, collider = this };
+            hit = new RaycastHit { distance = tmin, collider = this };
             return true;
         }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
         public Transform transform => collider?.transform;

@@ -19,7 +19,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>(), KeysUp = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition => _position;
-        public static bool GetMouseButton(int button) => button == 0 && _held;
         public static bool GetMouseButtonDown(int button) => button == 0 && _down;
         public static bool GetMouseButtonUp(int button) => button == 0 && _up;
         public static bool GetKeyDown(KeyCode key) => KeysDown.Contains(key);

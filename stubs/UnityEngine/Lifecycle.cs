@@ -181,8 +181,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool Has(object target, string name) => Find(target.GetType(), name) != null;
-
         internal static void Send(object target, string name, params object[] args)
         {
             MethodInfo m = Find(target.GetType(), name);

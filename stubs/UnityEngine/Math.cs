@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's math value types (UnityEngine): Vector2/3/4, Quaternion (Euler angles in Z-X-Y
-// order, as Unity), Matrix4x4, Color, Rect, Ray, Mathf (with Perlin noise) and Random.
+// Stand-in for the Unity engine's math value types (UnityEngine): Vector2/3/4, Quaternion, Matrix4x4, Color, Rect,
+// Ray, Mathf (with Perlin noise) and Random.
 using System;
 using System.Globalization;
 
@@ -116,11 +116,6 @@ namespace UnityEngine
             float h = angle * Mathf.Deg2Rad * 0.5f, s = (float)Math.Sin(h);
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
         }
-
-        // Unity's order: rotate about z, then x, then y.
-        public static Quaternion Euler(float x, float y, float z)
-            => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-        public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
@@ -271,7 +266,6 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
         public Vector3 origin { get; set; }
         public Vector3 direction { get => _direction; set => _direction = value.normalized; }
-        public Vector3 GetPoint(float distance) => origin + _direction * distance;
         public override string ToString() => $"Origin: {origin}, Dir: {direction}";
     }
 

@@ -1,12 +1,8 @@
-using System;
-using System.IO;
-using System.Linq;
-using System.Runtime.CompilerServices;
 using Player;
 using UnityEngine;
-using ValroBex.AR.SceneManager;
 using ValroBex.Core.UI.Popups;
 using Xunit;
+using static Tests.SceneRun;
 
 namespace Tests
 {
@@ -14,15 +10,11 @@ namespace Tests
     // the stand-in servers, as the player runs it.
     public class LessonSceneTests
     {
-        private static ARLessonSceneManager Open(string hostJson) => SceneRun.Open(hostJson);
-        private static int Count(string call) => SceneRun.Count(call);
-        private static void RunUntil(Func<bool> condition) => SceneRun.RunUntil(condition);
-
         [Fact]
         public void ExampleLessonRightThenRetriedWrongAnswerCompletesToTheHost()
         {
             var manager = Open("host-lesson.json");
-            SceneRun.PlaceFemale(manager);
+            PlaceFemale(manager);
 
             RunUntil(() => Count("startVoiceRecorder") == 1);
             AndroidHost.Say("the car is red");
@@ -42,10 +34,10 @@ namespace Tests
         public void ExampleBotAdvancesOnAMatchFallsBackOtherwiseAndEndsWithItsOutro()
         {
             var manager = Open("host-bot.json");
-            SceneRun.PlaceFemale(manager);
+            PlaceFemale(manager);
 
             RunUntil(() => UnityEngine.Object.FindObjectOfType<MicrophonePermissionPopup>()?.RaycastTarget == true);
-            SceneRun.Tap(LessonScene.ButtonContinue);
+            Tap(LessonScene.ButtonContinue);
             RunUntil(() => Count("startVoiceRecorder") == 1);
             Assert.Equal("My name is Anna.", manager.SuggestionBar.SuggestionButtons[0].LabelTarget.Text);
             foreach (var answer in new[] { "my name is Anna", "blue", "i am fine" })

@@ -35,7 +35,7 @@ namespace Tests
             recognizer.OnResult += (_, text, final) => events.Add("result " + text);
             recognizer.OnError += (_, error) => events.Add("error");
             recognizer.OnCancel += _ => events.Add("cancel");
-            recognizer.Start(new List<string> { "the car is red" });
+            recognizer.Start(new List<string> { "yes i do" });
             return recognizer;
         }
 
@@ -57,19 +57,28 @@ namespace Tests
             return path;
         }
 
+        // the text spoken by espeak-ng between 3 s of silence and 3 s more
+        private static string Spoken(string text)
+        {
+            var path = Path.Combine(Path.GetTempPath(), "speech-" + Guid.NewGuid().ToString("N"));
+            System.Diagnostics.Process.Start("espeak-ng", new[] { "-v", "en-us", "-w", path + ".wav", text }).WaitForExit();
+            System.Diagnostics.Process.Start("sox", new[] { path + ".wav", path + "-padded.wav", "pad", "3", "3" }).WaitForExit();
+            return path + "-padded.wav";
+        }
+
         [Fact]
         public void SpeechBetweenSilencesIsRecognizedWithTheSilenceBeforeItFirst()
         {
             var events = new List<string>();
-            Listen(Wav(3, 1, 3), events);
+            Listen(Spoken("yes i do"), events);
             Assert.True(EngineHost.RunUntil(() => events.Count > 0, 600));
 
-            Assert.Equal(new[] { "result The car is red" }, events);
+            Assert.Equal(new[] { "result Yes i do" }, events);
             var body = JObject.Parse(System.Text.Encoding.UTF8.GetString(StandInServers.Requests.Single(r => r.Path.Contains("speech:recognize")).Body));
             Assert.Equal("LINEAR16", (string)body["config"]["encoding"]);
             Assert.Equal("en-GB", (string)body["config"]["languageCode"]);
             Assert.Equal(16000, (int)body["config"]["sampleRateHertz"]);
-            Assert.Equal("the car is red", (string)body["config"]["speechContexts"]["phrases"][0]);
+            Assert.Equal("yes i do", (string)body["config"]["speechContexts"]["phrases"][0]);
             // only the last 60 chunks of the 3 s of silence before the voice are kept, and sent first
             var audio = Convert.FromBase64String((string)body["audio"]["content"]);
             var silenceBefore = Array.FindIndex(audio, b => b != 0) / 2;
@@ -91,25 +100,16 @@ namespace Tests
         }
 
         [Fact]
-        public void ARecognizeAnswerWithoutResultsIsAnError()
+        public void ARecognizeAnswerWithoutResultsIsAnError() // a tone: loud, but no words to hear
         {
             var events = new List<string>();
-            var transcript = StandInServers.Transcript;
-            StandInServers.Transcript = "";
-            try
-            {
-                Listen(Wav(0.5f, 1, 2), events);
-                Assert.True(EngineHost.RunUntil(() => events.Count > 0, 600));
-            }
-            finally
-            {
-                StandInServers.Transcript = transcript;
-            }
+            Listen(Wav(0.5f, 1, 2), events);
+            Assert.True(EngineHost.RunUntil(() => events.Count > 0, 600));
             Assert.Equal(new[] { "error" }, events);
         }
 
         [Fact]
-        public void SynthesisGivesAClipOfTheServedLengthAndAnHttpErrorReachesOnError()
+        public void SynthesisGivesTheSpokenClipAndAnHttpErrorReachesOnError()
         {
             var results = new List<object>();
             Begin();
@@ -123,7 +123,11 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => results.Count == 2, 600));
 
             var clip = results.OfType<AudioClip>().Single();
-            Assert.Equal(0.08f * 19, clip.length, 3);
+            Assert.Equal(22050, clip.frequency);
+            Assert.InRange(clip.length, 0.8f, 3f);
+            var samples = new float[clip.samples];
+            clip.GetData(samples, 0);
+            Assert.Contains(samples, sample => Math.Abs(sample) > 0.1f);
             Assert.Equal("HTTP/1.1 400 Bad Request", results.OfType<string>().Single());
         }
     }

@@ -1,11 +1,13 @@
 // Stand-in for the remote servers the app and the speech libraries talk to: the lessons API
 // (api.lessons.example), the chatbot service (api.chatbot-service.example), Google speech recognize,
 // Nuance dictation and TTS, and the emojione PNG CDN. One HttpListener on 127.0.0.1 (a free port)
-// answers them all from an example data folder (see examples/data/README.md for its layout).
+// answers them all from an example data folder (see examples/data/README.md for its layout). Speech is
+// recognized by Debian's pocketsphinx (English model, audio brought to 16 kHz by sox) and synthesized by espeak-ng.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -45,8 +47,6 @@ namespace Stubs.Servers
 
         /// <summary>Root of the running server, e.g. http://127.0.0.1:41234 (what {BASE} in data files becomes).</summary>
         public static string BaseUrl { get; private set; }
-        /// <summary>What the Google and Nuance recognizers answer (default: "transcript" of servers.json).</summary>
-        public static string Transcript { get; set; }
         public static Action<string> Log = Console.WriteLine;
         /// <summary>How long the chatbot takes to answer (a slow network).</summary>
         public static TimeSpan ChatbotDelay { get; set; }
@@ -60,7 +60,6 @@ namespace Stubs.Servers
             _data = Path.GetFullPath(dataFolder);
             var config = File.Exists(Path.Combine(_data, "servers.json")) ? JObject.Parse(File.ReadAllText(Path.Combine(_data, "servers.json"))) : new JObject();
             _introBot = (string)config["introBot"] ?? "1";
-            Transcript ??= (string)config["transcript"];
             for (var attempt = 0; _listener == null; attempt++)
             {
                 var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -155,8 +154,13 @@ namespace Stubs.Servers
                 return Chatbot(p.Substring(ChatbotPath.Length), r);
             }
             if (Is(GooglePath, "POST")) return GoogleRecognize(r.Body);
-            if (Is(NuanceAsrPath, "POST")) return Text(200, r.Body.Length == 0 || string.IsNullOrEmpty(Transcript) ? "" : Transcript + "\n");
-            if (Is(NuanceTtsPath, "POST")) return Synthesize(Encoding.UTF8.GetString(r.Body), r.Query["rate"]);
+            if (Is(NuanceAsrPath, "POST"))
+            {
+                var rate = Regex.Match(r.Headers["Content-Type"] ?? "", "rate=(\\d+)");
+                var heard = Recognize(r.Body, rate.Success ? int.Parse(rate.Groups[1].Value) : 16000);
+                return Text(200, heard == "" ? "" : heard + "\n");
+            }
+            if (Is(NuanceTtsPath, "POST")) return Synthesize(Encoding.UTF8.GetString(r.Body), r.Query["ttsLang"]);
             if (Is(EmojiPath, "GET") && p.EndsWith(".png")) return (200, "image/png", Png(p.Substring(EmojiPath.Length)));
             return Text(404, "not found");
         }
@@ -269,27 +273,59 @@ namespace Stubs.Servers
             JObject json;
             try { json = JObject.Parse(Encoding.UTF8.GetString(body)); }
             catch (Exception) { return Text(400, "bad JSON"); }
-            if (string.IsNullOrEmpty((string)json["audio"]?["content"]) || string.IsNullOrEmpty(Transcript)) return Json(new JObject());
-            var alternative = new JObject { { "transcript", Transcript }, { "confidence", 0.92 } };
+            var heard = Recognize(Convert.FromBase64String((string)json["audio"]?["content"] ?? ""), (int?)json["config"]?["sampleRateHertz"] ?? 16000);
+            if (heard == "") return Json(new JObject());
+            var alternative = new JObject { { "transcript", heard } };
             return Json(new JObject { { "results", new JArray(new JObject { { "alternatives", new JArray(alternative) } }) } });
         }
 
-        /// <summary>PCM16 mono WAV of a soft tone, 0.08 s per character of the text (at least 0.5 s).</summary>
-        private static (int, string, byte[]) Synthesize(string text, string rateText)
+        /// <summary>What pocketsphinx hears in 16-bit mono PCM at the given rate: its utterances joined, or "" for none.</summary>
+        private static string Recognize(byte[] pcm, int rate)
+        {
+            if (pcm.Length == 0) return "";
+            var raw = Path.GetTempFileName();
+            var wav = raw + ".wav";
+            try
+            {
+                File.WriteAllBytes(raw, pcm);
+                Run("sox", null, "-t", "raw", "-r", rate.ToString(), "-e", "signed", "-b", "16", "-c", "1", raw, "-r", "16000", wav);
+                return Regex.Replace(Run("pocketsphinx_continuous", null, "-infile", wav, "-logfn", "/dev/null"), "\\s+", " ").Trim();
+            }
+            finally
+            {
+                File.Delete(raw);
+                File.Delete(wav);
+            }
+        }
+
+        /// <summary>The WAV espeak-ng speaks the text in, in the voice of the language (e.g. de-DE).</summary>
+        private static (int, string, byte[]) Synthesize(string text, string language)
         {
             if (string.IsNullOrWhiteSpace(text)) return Text(400, "no text");
-            var rate = int.TryParse(rateText, out var asked) && asked >= 8000 && asked <= 48000 ? asked : 22050;
-            var samples = (int)(rate * Math.Max(0.5, 0.08 * text.Length));
-            using var stream = new MemoryStream();
-            using (var writer = new BinaryWriter(stream, Encoding.ASCII, true))
+            var wav = Path.GetTempFileName();
+            try
             {
-                writer.Write(Encoding.ASCII.GetBytes("RIFF")); writer.Write(36 + samples * 2);
-                writer.Write(Encoding.ASCII.GetBytes("WAVEfmt ")); writer.Write(16); writer.Write((short)1); writer.Write((short)1);
-                writer.Write(rate); writer.Write(rate * 2); writer.Write((short)2); writer.Write((short)16);
-                writer.Write(Encoding.ASCII.GetBytes("data")); writer.Write(samples * 2);
-                for (var i = 0; i < samples; i++) writer.Write((short)(3000 * Math.Sin(2 * Math.PI * 220 * i / rate)));
+                Run("espeak-ng", text, "--stdin", "-v", language ?? "en", "-w", wav);
+                return (200, "audio/x-wav", File.ReadAllBytes(wav));
             }
-            return (200, "audio/x-wav", stream.ToArray());
+            finally
+            {
+                File.Delete(wav);
+            }
+        }
+
+        /// <summary>Runs a program with the input on its stdin; its stdout, or an exception with its stderr when it fails.</summary>
+        private static string Run(string program, string input, params string[] arguments)
+        {
+            var start = new ProcessStartInfo(program, arguments) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, StandardInputEncoding = new UTF8Encoding(false) };
+            using var process = Process.Start(start);
+            process.StandardInput.Write(input ?? "");
+            process.StandardInput.Close();
+            var errors = process.StandardError.ReadToEndAsync();
+            var output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            if (process.ExitCode != 0) throw new InvalidOperationException($"{program}: {errors.Result.Trim()}");
+            return output;
         }
 
         #endregion

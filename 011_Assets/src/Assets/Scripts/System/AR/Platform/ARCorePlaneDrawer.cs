@@ -31,7 +31,7 @@ namespace ValroBex.AR.Platform
                 return;
             }
             
-            List<Vector3> boundaryVertices = arPlane.PlaneGeometry.Vertices;
+            List<Vector3> boundaryVertices = new List<Vector3>(arPlane.PlaneGeometry.Vertices);
             List<int> triangleIndices = new List<int>();
             Vector3 trackablesCenter = arPlane.Center;
 

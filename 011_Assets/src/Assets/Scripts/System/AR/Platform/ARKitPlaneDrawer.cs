@@ -10,6 +10,7 @@ namespace ValroBex.AR.Platform
         {
             base.AwakeComponent();
             
+            Destroy(_mesh);
             _mesh = new Mesh();
             _meshFilter = GetComponent<MeshFilter>();
             _meshFilter.mesh = _mesh;
@@ -20,12 +21,20 @@ namespace ValroBex.AR.Platform
             transform.position = arPlane.Center;
             transform.rotation = arPlane.Rotation;
 
+            _mesh.Clear();
             _mesh.vertices = arPlane.PlaneGeometry.Vertices.ToArray();
             _mesh.triangles = arPlane.PlaneGeometry.TriangleIndices.ToArray();
             _mesh.uv = arPlane.PlaneGeometry.TextureCoordinates.ToArray();
             
             _mesh.RecalculateBounds();
             _mesh.RecalculateNormals();
+        }
+
+        protected override void DestroyComponent()
+        {
+            base.DestroyComponent();
+
+            Destroy(_mesh);
         }
     }
 

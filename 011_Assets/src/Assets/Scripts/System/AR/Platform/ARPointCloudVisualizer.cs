@@ -14,12 +14,22 @@ namespace ValroBex.AR.Platform
 
         private ParticleSystem _currentParticleSystem;
 
+        private AbstractARSession _arSession;
+
         protected override void AwakeComponent()
         {
             base.AwakeComponent();
             
             _currentParticleSystem = GetComponent<ParticleSystem>();
-            ARSessionManager.Instance.ARSession.OnFrameUpdated += HandleOnFrameUpdated;
+            _arSession = ARSessionManager.Instance.ARSession;
+            _arSession.OnFrameUpdated += HandleOnFrameUpdated;
+        }
+
+        protected override void DestroyComponent()
+        {
+            base.DestroyComponent();
+
+            _arSession.OnFrameUpdated -= HandleOnFrameUpdated;
         }
 
         private void HandleOnFrameUpdated()

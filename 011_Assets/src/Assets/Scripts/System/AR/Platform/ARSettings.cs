@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace ValroBex.AR.Platform
 {
+    [System.Serializable]
     public struct ARSettings : IDebuggable
     {
         public bool EnablePointCloud;

@@ -24,9 +24,9 @@ namespace ValroBex.AR.Platform
             String identation = "   ".Multiply(identetionLevel);
             String innerIdentation = identation + " ".Multiply(3);
             return $"{identation}{GetType().Name}\n" +
-                                    $"{innerIdentation}* Vertices: {Vertices}\n" +
-                                    $"{innerIdentation}* Textures coord: {TextureCoordinates}\n" +
-                                    $"{innerIdentation}* Triangle indices: {TriangleIndices}";
+                                    $"{innerIdentation}* Vertices: {Vertices?.Count}\n" +
+                                    $"{innerIdentation}* Textures coord: {TextureCoordinates?.Count}\n" +
+                                    $"{innerIdentation}* Triangle indices: {TriangleIndices?.Count}";
         }
     }
 }

@@ -23,7 +23,7 @@ namespace ValroBex.Networking
             DownloadBundle = bundle;
         }
 
-        public float Progress => _www.progress;
+        public float Progress => _www != null ? _www.progress : 0;
 
         public int BytesDownloaded => _www != null ? _www.bytesDownloaded : 0;
 
@@ -31,8 +31,15 @@ namespace ValroBex.Networking
 
         public async void StartTimeOut(float timeout)
         {
+            var www = _www;
             await new WaitForSeconds(timeout);
+            if (www == null || www != _www)
+            {
+                return;
+            }
+
             Debug.Log($"We've Timed out after {timeout}");
+            OnDownloadError?.Invoke(this, $"Timed out after {timeout}");
             ClearWWW();
         }
 
@@ -53,7 +60,17 @@ namespace ValroBex.Networking
 
             if (_www != null)
             {
-                File.WriteAllBytes(DownloadBundle.Location + '/' + DownloadBundle.Name, _www.bytes);
+                try
+                {
+                    File.WriteAllBytes(DownloadBundle.Location + '/' + DownloadBundle.Name, _www.bytes);
+                }
+                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+                {
+                    DebugHelper.LogError($"Save error:{e.Message}");
+                    OnDownloadError?.Invoke(this, e.Message);
+                    ClearWWW();
+                    return;
+                }
 
                 DebugHelper.Log($"File saved {DownloadBundle.Name}");
                 OnDownloadCompleted?.Invoke(this, _www.bytesDownloaded);

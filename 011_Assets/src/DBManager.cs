@@ -57,7 +57,7 @@ namespace ValroBex.Objects
                         _databaseCommand.Parameters.Add(dbParameter);
                     }
                 }
-                IDataReader reader = _databaseCommand.ExecuteReader();
+                using IDataReader reader = _databaseCommand.ExecuteReader();
                 string playerText = string.Empty;
                 while (reader.Read())
                 {
@@ -65,6 +65,7 @@ namespace ValroBex.Objects
                 }
 
                 reader.Close();
+                _databaseCommand.Dispose();
                 return playerText;
             }
 
@@ -82,6 +83,10 @@ namespace ValroBex.Objects
         private void CopyDatabaseToPersistentData()
         {
             string data_path = Path.Combine(Application.streamingAssetsPath, _databaseName);
+            if (!data_path.Contains("://"))
+            {
+                data_path = "file://" + data_path;
+            }
             _databasePath =
                 Path.Combine(AssetBundleHelper.GetARResourcePath(), _databaseName);
             WWW reader = new WWW(data_path);

@@ -83,7 +83,10 @@ namespace ValroBex.Objects
             }
 
             OnClickInteractable.AddListener(item => {
-                AudioSource.Play(_currentItem.AudioClip);
+                if (_currentItem != null)
+                {
+                    AudioSource.Play(_currentItem.AudioClip);
+                }
             });
 
             _mainCamera = Camera.main;
@@ -157,7 +160,7 @@ namespace ValroBex.Objects
                 }
                 catch (Exception e)
                 {
-                    
+                    DebugHelper.LogError(e, string.Empty);
                 }
             });
         }

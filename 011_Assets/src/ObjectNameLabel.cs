@@ -76,7 +76,10 @@ namespace ValroBex.SpawnObjects
             {
                 if (!value)
                 {
-                    _alwaysOnTopMaterial = TargetLabel.Material;
+                    if (_isAlwaysOnTop)
+                    {
+                        _alwaysOnTopMaterial = TargetLabel.Material;
+                    }
                     TargetLabel.Material = null;
                     MotherLabel.Material = null;
                     Background.material = null;

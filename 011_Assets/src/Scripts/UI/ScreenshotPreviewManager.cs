@@ -123,6 +123,7 @@ namespace ValroBex.AR.UI
             CloseButton.Alpha = 0;
             BackgroundButton.Alpha = 0;
 
+            Destroy(ScreenshotImage.Sprite);
             Destroy(_screenImage);
         }
 

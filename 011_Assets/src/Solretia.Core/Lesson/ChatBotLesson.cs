@@ -325,8 +325,12 @@ namespace ValroBex.BelviFen.Lesson
             string emojiURL = (System.Environment.GetEnvironmentVariable("EMOJI_CDN_URL") ?? "https://cdnjs.cloudflare.com/ajax/libs/emojione/2.2.7/assets/png/") + emojiCode.ToLower() + ".png";
             DebugHelper.Log(string.Format("Emoji: {0}", emojiURL), string.Empty);
             var emojiTexture = new Texture2D(1, 1);
-            var www = new WWW(emojiURL);
+            using var www = new WWW(emojiURL);
             await www;
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                return null;
+            }
             www.LoadImageIntoTexture(emojiTexture);
             Sprite sprite = Sprite.Create(emojiTexture, new Rect(0, 0, emojiTexture.width, emojiTexture.height), new Vector2(.5f, .5f));
   

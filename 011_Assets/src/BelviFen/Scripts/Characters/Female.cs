@@ -329,6 +329,11 @@ namespace ValroBex.AR.Character
             {
                 _currentOutputData = outputData;
             }
+
+            if (outputData == null)
+            {
+                return;
+            }
     
             Action actionPlayOutputData = async () =>
             {
@@ -483,7 +488,10 @@ namespace ValroBex.AR.Character
         public void ChangeOutfitToDefault(Action completionCallback)
         {
             if (!Outfits)
+            {
+                completionCallback?.Invoke();
                 return;
+            }
             
             Action actionMaxPoint=null;
             actionMaxPoint = () =>

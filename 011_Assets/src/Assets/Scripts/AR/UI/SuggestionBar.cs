@@ -125,6 +125,7 @@ namespace ValroBex.AR.UI
 
         public void Show(bool withSuggestions, Action completionCallback = null)
         {
+            _sequenceExpand.Kill();
             _sequenceExpand = CreateExpandTween();
 
             var onCompleteCallback = new Action(() =>
@@ -164,6 +165,7 @@ namespace ValroBex.AR.UI
 
         public void Hide()
         {
+            _sequenceCollapse.Kill();
             _sequenceCollapse = CreateCollapseTween();
 
             for (int i = 0; i < SuggestionButtons.Count; i++)

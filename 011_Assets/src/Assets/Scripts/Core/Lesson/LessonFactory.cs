@@ -38,7 +38,7 @@ namespace ValroBex.BelviFen.Lesson
 
         public static AbstractLesson CreateLesson(JSONNode lessonJSON, Language motherLanguage, Language targetLanguage)
         {
-            var newLesson = new LearningLesson((string)lessonJSON);
+            var newLesson = new LearningLesson(lessonJSON.ToString());
             return newLesson;
         }
 
@@ -46,7 +46,7 @@ namespace ValroBex.BelviFen.Lesson
         {
             try
             {
-                var webClient = new HttpWebClient();
+                using var webClient = new HttpWebClient();
                 webClient.Headers.Add(System.Net.HttpRequestHeader.Cookie, $"auth_key={authKey}");
                 webClient.Headers.Add(System.Net.HttpRequestHeader.UserAgent, userAgent);
 
@@ -57,8 +57,8 @@ namespace ValroBex.BelviFen.Lesson
                 DebugHelper.Log(lessonRequest, string.Empty);
                 var lessonResponse = JSONNode.Parse(lessonRequest);
                 var lessonUrl = (string)lessonResponse["resource"]["url"];
-                webClient = new HttpWebClient();
-                var lessonData = await webClient.DownloadStringTaskAsync(lessonUrl);
+                using var lessonWebClient = new HttpWebClient();
+                var lessonData = await lessonWebClient.DownloadStringTaskAsync(lessonUrl);
                 var lesson = new LearningLesson(lessonData);
                 var lessonJSONNode = JSONNode.Parse(lessonData);
 
@@ -91,7 +91,7 @@ namespace ValroBex.BelviFen.Lesson
                 string useBotID = botID.ToString();
                 if (botID == 0) useBotID = "intro";
 
-                var webClient = new HttpWebClient();
+                using var webClient = new HttpWebClient();
                 webClient.Headers.Add(System.Net.HttpRequestHeader.Cookie, $"auth_key={authKey}");
                 webClient.Headers.Add(System.Net.HttpRequestHeader.UserAgent, userAgent);
 
@@ -109,8 +109,8 @@ namespace ValroBex.BelviFen.Lesson
                 var resourceUrl = (string)lessonResponse?["resource"]?["url"];
                 if (!string.IsNullOrEmpty(resourceUrl))
                 {
-                    webClient = new HttpWebClient();
-                    var lessonData = await webClient.DownloadStringTaskAsync(resourceUrl);
+                    using var lessonWebClient = new HttpWebClient();
+                    var lessonData = await lessonWebClient.DownloadStringTaskAsync(resourceUrl);
                     var lessonData2 = JSONNode.Parse(lessonData);
 
                     var lesson = lessonData2["intro"];

@@ -276,11 +276,11 @@ namespace ValroBex.BelviFen.Lesson.Quiz
         public override void AnalyzeInput(string userInput)
         {
             var preparedUserInput = userInput.ToLower();
-            var preparedTargetComponentText = this.TargetComponent.Text.ToLower();
+            var preparedTargetComponentText = this.TargetComponent.Text.ToLower().Trim(new char[] { '.', ' ', '?', '!' });
 
             var leveshteinDist = ValroBex.Foundation.Extensions.StringExtension.LevenshteinDistance(
                 preparedUserInput,
-                preparedTargetComponentText.Trim(new char[] { '.', ' ', '?', '!' }));
+                preparedTargetComponentText);
 
             var maxLength = Math.Max(preparedUserInput.Length, preparedTargetComponentText.Length);
 
@@ -301,11 +301,11 @@ namespace ValroBex.BelviFen.Lesson.Quiz
         public override void AnalyzeInput(string userInput)
         {
             var preparedUserInput = userInput.ToLower();
-            var preparedTargetComponentText = this.TargetComponent.Text.ToLower();
+            var preparedTargetComponentText = this.TargetComponent.Text.ToLower().Trim(new char[] { '.', ' ', '?', '!' });
 
             var leveshteinDist = ValroBex.Foundation.Extensions.StringExtension.LevenshteinDistance(
                 preparedUserInput,
-                preparedTargetComponentText.Trim(new char[] { '.', ' ', '?', '!' }));
+                preparedTargetComponentText);
 
             var maxLength = Math.Max(preparedUserInput.Length, preparedTargetComponentText.Length);
 

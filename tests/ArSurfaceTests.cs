@@ -44,6 +44,39 @@ namespace Tests
             Assert.Equal(0, floor.vertexCount);
         }
 
+        private static Mesh Drawn<T>(params ARPlane[] updates) where T : ARPlaneDrawer
+        {
+            EngineHost.Reset();
+            var drawer = new GameObject("ARPlane", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<T>();
+            foreach (var plane in updates) drawer.UpdateVisuals(plane);
+            return drawer.GetComponent<MeshFilter>().mesh;
+        }
+
+        private static ARPlane Square(int corners) => new ARPlane
+        {
+            Rotation = Quaternion.identity,
+            PlaneGeometry = new PlaneGeometry
+            {
+                Vertices = new List<Vector3> { new Vector3(-1, 0, -1), new Vector3(1, 0, -1), new Vector3(1, 0, 1), new Vector3(-1, 0, 1) }.Take(corners).ToList(),
+                TextureCoordinates = Enumerable.Repeat(Vector2.zero, corners).ToList(),
+                TriangleIndices = corners == 4 ? new List<int> { 0, 1, 2, 0, 2, 3 } : new List<int> { 0, 1, 2 }
+            }
+        };
+
+        [Fact]
+        public void ARCoreDrawerGivenTheSamePlaneTwiceLeavesItsBoundaryAndMeshAlone()
+        {
+            var plane = Square(4);
+            Mesh mesh = Drawn<ARCorePlaneDrawer>(plane, plane);
+            Assert.Equal((4, 8), (plane.PlaneGeometry.Vertices.Count, mesh.vertexCount));
+        }
+
+        [Fact]
+        public void ARKitDrawerTakesABoundaryWithFewerVertices()
+        {
+            Assert.Equal(3, Drawn<ARKitPlaneDrawer>(Square(4), Square(3)).vertexCount);
+        }
+
         [Fact]
         public void FarPlacementIsPulledBackToTwoAndAHalfMetresFacingTheCamera()
         {

@@ -192,7 +192,17 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         private int[] _triangles = new int[0];
-        public Vector3[] vertices { get; set; } = new Vector3[0];
+        private Vector3[] _vertices = new Vector3[0];
+        // As the engine: vertices fewer than the triangles reference are refused with an error.
+        public Vector3[] vertices
+        {
+            get => _vertices;
+            set
+            {
+                if (_triangles.Length > 0 && _triangles.Max() >= (value?.Length ?? 0)) { Debug.LogError("Mesh.vertices is too small. The supplied vertex array has less vertices than are referenced by the triangles array."); return; }
+                _vertices = value ?? new Vector3[0];
+            }
+        }
         public Vector2[] uv { get; set; } = new Vector2[0];
         public int[] triangles { get => _triangles; set => _triangles = value ?? new int[0]; }
         public int vertexCount => vertices.Length;
@@ -201,7 +211,7 @@ namespace UnityEngine
 
         public void Clear()
         {
-            vertices = new Vector3[0];
+            _vertices = new Vector3[0];
             uv = new Vector2[0];
             _triangles = new int[0];
         }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Player;
 using UnityEngine;
@@ -9,7 +11,10 @@ using ValroBex.Core;
 using ValroBex.Core.Audio;
 using ValroBex.Core.InputSystem.Components.UI;
 using ValroBex.Core.InputSystem.Components.UI.Selectables;
+using ValroBex.Core.InputSystem.EventData;
 using ValroBex.Core.Models.Output;
+using ValroBex.InputSystem.Components.WorldObjects.AR;
+using ValroBex.Networking;
 using ValroBex.InputSystem.InputModule.AR;
 using Xunit;
 
@@ -91,6 +96,25 @@ namespace Tests
             Assert.Equal(new[] { "enter", "down", "click", "up", "exit" }, events);
         }
 
+        private sealed class EditingInputModule : ARInputModule
+        {
+            public bool Takes(GameObject target) => ValidateExecute(target, new XREventData(eventSystem));
+        }
+
+        [Fact]
+        public void ObjectBeingPlacedTakesItsOwnWorldEventsButNoOtherObjectDoes()
+        {
+            EngineHost.Reset();
+            var eventSystem = new GameObject("EventSystem");
+            eventSystem.AddComponent<EventSystem>();
+            var module = eventSystem.AddComponent<EditingInputModule>();
+            var placed = new GameObject("Placed").AddComponent<ARSceneObject>();
+            EngineHost.Frame();
+            module.EditingSceneObject = placed;
+
+            Assert.Equal((true, false), (module.Takes(placed.gameObject), module.Takes(new GameObject("Other"))));
+        }
+
         [Fact]
         public void ViewFadesReachTheirAlphaOverFrames()
         {
@@ -149,6 +173,27 @@ namespace Tests
             Assert.InRange(times[1] - times[0], 0.299f, 0.3f + 2 * EngineHost.DeltaTime);
             Assert.InRange(times[3] - times[2], 0.499f, 0.5f + 2 * EngineHost.DeltaTime);
             Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void DownloadPastItsTimeoutReportsAnError()
+        {
+            EngineHost.Reset();
+            EngineHost.Pace = 0;
+            var server = new TcpListener(IPAddress.Loopback, 0); // takes the connection, never answers
+            server.Start();
+            var client = new WWWClient(new AssetBundleHelper.DownloadBundle($"http://127.0.0.1:{((IPEndPoint)server.LocalEndpoint).Port}/car.bundle", "car.bundle", Path.GetTempPath()));
+            string error = null;
+            client.OnDownloadError += (_, message) => error = message;
+            EngineHost.Post(() =>
+            {
+                client.StartDownload();
+                client.StartTimeOut(1);
+            });
+
+            Assert.True(EngineHost.RunUntil(() => error != null, 5));
+            Assert.False(client.IsStarted);
+            server.Stop();
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using ValroBex.Objects;
@@ -35,6 +36,36 @@ namespace Tests
             Assert.Equal(3, plays);
             Assert.Equal(new[] { door }, details.DetailsItems.Where(item => item.WasDiscovered));
             Assert.Equal("Entdeckte Teile (1/3)", manager.TooltipView.Label.Text);
+        }
+
+        [Fact]
+        public void TapOnTheObjectBeforeAnyItemWasSeenPlaysNothing()
+        {
+            var manager = SceneRun.Open("host-lesson.json");
+            SceneRun.PlaceFemale(manager);
+            DetailsManager details = null;
+            SceneRun.RunUntil(() => (details = Object.FindObjectOfType<DetailsManager>()) && manager.TooltipView.Alpha == 1);
+            var plays = 0;
+            details.AudioSource.AudioClipDidPlay += clip => plays++;
+            var camera = Camera.main.transform;
+            camera.position = details.DetailsItems[0].transform.position - camera.forward * 0.6f + new Vector3(0.5f, 0, 0); // close, looking past it
+            SceneRun.RunUntil(() => details.IsInteractable);
+
+            details.OnClickInteractable.Invoke(details);
+            EngineHost.Run(1);
+            Assert.Equal(0, plays);
+        }
+
+        [Fact]
+        public void ObjectDetailsDatabaseIsCopiedFromAPlainStreamingAssetsFolder()
+        {
+            EngineHost.Reset();
+            Application.persistentDataPath = Directory.CreateTempSubdirectory("details-db").FullName;
+            Application.streamingAssetsPath = Path.Combine(SceneRun.DataFolder(), "..", "..", "011_Assets", "StreamingAssets");
+            new DBManager().CloseConnection();
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "ObjectDetails.db")),
+                File.ReadAllBytes(Path.Combine(AssetBundleHelper.GetARResourcePath(), "ObjectDetails.db")));
+            Directory.Delete(Application.persistentDataPath, true);
         }
     }
 }

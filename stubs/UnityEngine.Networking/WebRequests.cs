@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's web and asset loading (UnityEngine, UnityEngine.Networking): WWW, UnityWebRequest
 // with its upload/download handlers and async operation, AssetBundle. HTTP goes over one shared HttpClient, `file://`
-// URLs and plain paths are read from disk; the work runs on the thread pool; WWW.isDone turns true once it finished,
-// async operations finish on the main thread (EngineHost.Post: isDone flips and `completed` runs within a frame).
+// URLs are read from disk, a plain path is a malformed URL as in the engine; the work runs on the thread pool;
+// WWW.isDone turns true once it finished, async operations finish on the main thread (EngineHost.Post: isDone flips and `completed` runs within a frame).
 // An asset bundle is a file loaded as a named bundle whose assets are what the host registered for that name
 // (AssetBundle.Register), else a blank GameObject.
 using System;
@@ -58,10 +58,15 @@ namespace UnityEngine
             var r = new WebResult();
             try
             {
-                if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) || !url.Contains("://"))
+                if (!url.Contains("://"))
                 {
-                    string path = url.Contains("://") ? new Uri(url).LocalPath : url;
-                    r.Data = await File.ReadAllBytesAsync(path, _cancel.Token);
+                    r.NetworkError = true;
+                    r.Error = "Malformed URL";
+                    return r;
+                }
+                if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
+                {
+                    r.Data = await File.ReadAllBytesAsync(new Uri(url).LocalPath, _cancel.Token);
                     Received = Total = r.Data.Length;
                     return r;
                 }

@@ -60,12 +60,14 @@ namespace Tests
         public void ObjectDetailsDatabaseIsCopiedFromAPlainStreamingAssetsFolder()
         {
             EngineHost.Reset();
+            string persistent = Application.persistentDataPath;
             Application.persistentDataPath = Directory.CreateTempSubdirectory("details-db").FullName;
             Application.streamingAssetsPath = Path.Combine(SceneRun.DataFolder(), "..", "..", "011_Assets", "StreamingAssets");
             new DBManager().CloseConnection();
             Assert.Equal(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "ObjectDetails.db")),
                 File.ReadAllBytes(Path.Combine(AssetBundleHelper.GetARResourcePath(), "ObjectDetails.db")));
             Directory.Delete(Application.persistentDataPath, true);
+            Application.persistentDataPath = persistent;
         }
     }
 }

@@ -55,5 +55,17 @@ namespace Tests
             Assert.Equal(1, Count("sendCompleteMessage(bot, 0, 1,"));
             Assert.Equal(1, Count("finishUnity(0)"));
         }
+
+        [Fact]
+        public void DefaultOutfitChangeWithoutOutfitsCompletesAtOnce()
+        {
+            var female = Open("host-bot.json").Female;
+            UnityEngine.Object.Destroy(female.Outfits);
+            EngineHost.Frame();
+            var completed = false;
+
+            female.ChangeOutfitToDefault(() => completed = true);
+            Assert.True(completed);
+        }
     }
 }

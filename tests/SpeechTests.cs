@@ -109,6 +109,51 @@ namespace Tests
         }
 
         [Fact]
+        public void BothVoiceRecordersDeliverEverySampleWhileTheirOneSecondClipLoops()
+        {
+            Begin();
+            Microphone.HostInputFile = Wav(0.5f, 2);
+            var received = new[] { 0, 0 };
+            var recorder = new ValroBex.VoiceRecorder.UnityVoiceRecorder();
+            var recorder8k = new ValroBex.Recording.UnityVoiceRecorder();
+            recorder.OnRecorderDidUpdateAudioData += (bytes, volume) => received[0] += bytes.Length / 2;
+            recorder8k.OnRecorderDidUpdateAudioData += (bytes, volume) => received[1] += bytes.Length / 2;
+            recorder.StartRecording();
+            EngineHost.Run(2.5f);
+            recorder.StopRecording();
+            recorder8k.Start();
+            EngineHost.Run(2.5f);
+            recorder8k.Stop();
+
+            Assert.InRange(received[0], 40000 - 2, 40000); // 2.5 s at 16000 Hz
+            Assert.InRange(received[1], 20000 - 2, 20000); // 2.5 s at 8000 Hz
+        }
+
+        [Fact]
+        public void AStopWhileTheLastRequestRunsGivesOnlyTheNewRequestsResult()
+        {
+            Begin();
+            var events = new List<string>();
+            var requester = new GoogleSpeechRecognitionRequester(Language.BritishEnglish, new SpeechRecognitionCredentials("id", "key"))
+            {
+                SamplingRate = 22050, ExpectedOutputs = new List<string> { "yes i do" }
+            };
+            requester.OnResult += (text, final) => events.Add("result " + text);
+            requester.OnError += error => events.Add("error");
+            var speech = File.ReadAllBytes(Spoken("yes i do")).Skip(44).ToArray(); // espeak-ng's PCM at 22050 Hz
+            for (var i = 0; i < 2; i++)
+            {
+                requester.Start();
+                requester.Recognize(speech);
+                requester.Stop();
+            }
+            Assert.True(EngineHost.RunUntil(() => !requester.IsRunning, 600));
+            EngineHost.Run(1);
+
+            Assert.StartsWith("result ", Assert.Single(events)); // what pocketsphinx hears at this rate may differ a little
+        }
+
+        [Fact]
         public void SynthesisGivesTheSpokenClipAndAnHttpErrorReachesOnError()
         {
             var results = new List<object>();

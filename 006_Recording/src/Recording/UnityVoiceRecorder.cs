@@ -26,6 +26,7 @@ namespace ValroBex.Recording
         protected override void StartVoiceRecorder()
         {
             _framesAnalyzePassed = 0;
+            _lastSampleIndex = 0;
             _alwaysRecordingAudioClip = null;
             _alwaysRecordingAudioClip = Microphone.Start(Microphone.devices[0], true, 1, 8000);
             ValroBex.Foundation.AutoMonoSingleton<UnityUpdaterManager>.Instance.OnUpdate += HandleOnUpdate;
@@ -39,8 +40,8 @@ namespace ValroBex.Recording
 
         private void HandleOnUpdate()
         {
-            int currentSampleIndex = Microphone.GetPosition(null);
-            int sampleCount = (currentSampleIndex - _lastSampleIndex);
+            int currentSampleIndex = Microphone.GetPosition(Microphone.devices[0]);
+            int sampleCount = (currentSampleIndex - _lastSampleIndex + _alwaysRecordingAudioClip.samples) % _alwaysRecordingAudioClip.samples;
             if (sampleCount <= 0)
             {
                 _lastSampleIndex = currentSampleIndex;

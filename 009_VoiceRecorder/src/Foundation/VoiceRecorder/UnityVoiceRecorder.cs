@@ -22,6 +22,7 @@ namespace ValroBex.VoiceRecorder
         public void StartRecording()
         {
             _framesAnalyzePassed = 0;
+            _lastSampleIndex = 0;
             _alwaysRecordingAudioClip = null;
             _alwaysRecordingAudioClip = Microphone.Start(Microphone.devices[0], true, 1, 16000); //always recording
             ValroBex.Foundation.AutoMonoSingleton<UnityUpdaterManager>.Instance.OnUpdate += HandleOnUpdate;
@@ -35,9 +36,9 @@ namespace ValroBex.VoiceRecorder
 
         void HandleOnUpdate()
         {
-            int currentSampleIndex = Microphone.GetPosition(null);
+            int currentSampleIndex = Microphone.GetPosition(Microphone.devices[0]);
 
-            int sampleCount = currentSampleIndex - _lastSampleIndex;
+            int sampleCount = (currentSampleIndex - _lastSampleIndex + _alwaysRecordingAudioClip.samples) % _alwaysRecordingAudioClip.samples;
             if (sampleCount > 0)
             {
                 float rms = _alwaysRecordingAudioClip.GetRms(sampleCount, _lastSampleIndex);

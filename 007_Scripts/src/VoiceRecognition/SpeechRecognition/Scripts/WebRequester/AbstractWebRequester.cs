@@ -68,28 +68,36 @@ namespace ValroBex.SpeechRecognition.WebRequesters
             _unityWebRequest.downloadHandler = downloaderHandler;
             _unityWebRequest.timeout = 25;
 
-            UnityWebRequestAsyncOperation m_Operation = _unityWebRequest.SendWebRequest();
+            var request = _unityWebRequest;
+            UnityWebRequestAsyncOperation m_Operation = request.SendWebRequest();
 
             DebugHelper.Log("Abstract requester send web request");
             m_Operation.completed += operation =>
             {
-                IsRunning = false;
-                DebugHelper.Log("Abstract web requester isCanceled" + IsCanceled);
-                if (!IsCanceled)
+                //A request replaced by a newer one was aborted: only the newer one reports
+                var isCurrent = request == _unityWebRequest;
+                if (isCurrent)
                 {
-                    if (_unityWebRequest.isHttpError || _unityWebRequest.isNetworkError ||
-                        IsResponseEmpty(_unityWebRequest.downloadHandler.text))
+                    IsRunning = false;
+                    _unityWebRequest = null;
+                }
+                DebugHelper.Log("Abstract web requester isCanceled" + IsCanceled);
+                if (!IsCanceled && isCurrent)
+                {
+                    if (request.isHttpError || request.isNetworkError ||
+                        IsResponseEmpty(request.downloadHandler.text))
                     {
-                        var error = ParseErrorResponse(_unityWebRequest.downloadHandler.text);
+                        var error = ParseErrorResponse(request.downloadHandler.text);
                         OnError?.Invoke(error);
                     }
                     else
                     {
-                        var text = ParseSuccessResponse(_unityWebRequest.downloadHandler.text);
+                        var text = ParseSuccessResponse(request.downloadHandler.text);
                         OnResult?.Invoke(text, true);
                     }
                 }
 
+                request.Dispose();
                 OnEnd?.Invoke();
             };
         }

@@ -83,6 +83,7 @@ namespace ValroBex.AR.SceneManager
             ConnectionChecker.StopChecking();
             ConnectionChecker.OnConnectionLost -= HandleConnectionLost;
             ConnectionChecker.OnConnectionEstablished -= HandleConnectionEstablished;
+            _speechRecognizer?.Dispose();
         }
 
         private void HandleConnectionLost()

@@ -30,7 +30,7 @@ namespace ValroBex.SpawnObjects
 
         private void Update()
         {
-            if (RotationSpeed > 0 && !_isRotationPaused)
+            if (RotationSpeed != 0 && !_isRotationPaused)
             {
                 Transform.localRotation *= Quaternion.AngleAxis(RotationSpeed * Time.deltaTime, Vector3.up);
             }

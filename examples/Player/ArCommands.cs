@@ -20,6 +20,7 @@ namespace Player
         {
             var words = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries).Append(string.Empty).ToArray();
             var n = words.Skip(1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0f).ToArray();
+            Array.Resize(ref n, Math.Max(n.Length, 6)); // missing numbers count as 0, as unreadable ones do
             switch (words[0])
             {
                 case "add":

@@ -61,6 +61,7 @@ namespace Player
             var argument = command.Length > 1 ? command[1] : string.Empty;
             var numbers = Array.ConvertAll(argument.Split(' ', StringSplitOptions.RemoveEmptyEntries),
                 number => float.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : 0f);
+            Array.Resize(ref numbers, Math.Max(numbers.Length, 3)); // missing numbers count as 0, as unreadable ones do
             switch (command[0])
             {
                 case "tap":

@@ -84,6 +84,8 @@ namespace ValroBex.SpeechSynthesizing
                 {
                     synthesizeRequestOperation.ExecuteOnCompleted(DownloadHandlerAudioClip.GetContent(synthesizeRequestOperation.UnityWebRequest));
                 }
+
+                synthesizeRequestOperation.UnityWebRequest.Dispose();
             };
 
             return synthesizeRequestOperation;

@@ -23,6 +23,7 @@ namespace ValroBex.BelviFen.NativeCommunication
 		public Language MotherLanguage
 		{
 			get;
+			protected set;
 		}
 
 		/// <summary>
@@ -31,6 +32,7 @@ namespace ValroBex.BelviFen.NativeCommunication
 		public Language TargetLanguage
 		{
 			get;
+			protected set;
 		}
 
 		/// <summary>
@@ -39,6 +41,7 @@ namespace ValroBex.BelviFen.NativeCommunication
 		public int LessonId
         {
             get;
+            protected set;
 		}
     }
 }

@@ -114,6 +114,7 @@ namespace ValroBex.Core
 			Action heartbeat = async () =>
 			{
 				action?.Invoke();
+				timesCalled++;
 
 				while (timesCalled < times)
 				{

@@ -305,7 +305,7 @@ namespace ValroBex.Objects
                 _animator.enabled = true;
             }
 
-            if (_spawnObject.RotationSpeed > 0)
+            if (_spawnObject.RotationSpeed != 0)
             {
                 _spawnObject.ResumeRotation();
             }
@@ -326,7 +326,7 @@ namespace ValroBex.Objects
                 _animator.enabled = false;
             }
 
-            if (_spawnObject.RotationSpeed > 0)
+            if (_spawnObject.RotationSpeed != 0)
             {
                 _spawnObject.PauseRotation();
             }

@@ -28,6 +28,16 @@ namespace Tests
         }
 
         [Fact]
+        public async Task ARequestTheServerRefusesGivesAFallback()
+        {
+            SceneRun.Open("host-bot.json");
+            var analyzer = new ChatBotAnalyzer { BotID = 99, MotherLanguage = Language.German }; // no such bot: 404
+            var request = analyzer.StartChatBotAsyncTask();
+            Assert.Same(request, await Task.WhenAny(request, Task.Delay(TimeSpan.FromSeconds(10))));
+            Assert.True(request.Result.IsFallback);
+        }
+
+        [Fact]
         public async Task ALanguageLeftAtNoneIsRefused()
         {
             var analyzer = new ChatBotAnalyzer { BotID = 1, TargetLanguage = Language.None };

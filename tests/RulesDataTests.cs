@@ -51,6 +51,13 @@ public class RulesDataTests : RulesDataFolder
         Assert.Null(response.Suggestions);
     }
 
+    [Fact]
+    public void ChatBotFallbackPrintsItsOutputs()
+    {
+        var response = new ChatBotResponse(JObject.Parse("""{ "outputs": [ { "audio": "fb.mp3" } ] }"""), true);
+        Assert.Contains("Audio key: fb.mp3", response.ToString());
+    }
+
     private static string Md5(string text) => Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(text)));
 
     private static void Write(string folder, params string[] names)

@@ -89,7 +89,7 @@ namespace ValroBex.Core.ChatBot
             }
             catch (Exception)
             {
-                response = await MakeRequestAsync(url, headers);
+                response = new ChatBotResponse(new JObject(), true);
             }
 
             return response;

@@ -67,7 +67,7 @@ namespace ValroBex.Core.ChatBot
                                $"{innerIdentationText}* Emoji code: {EmojiCode}\n" +
                                $"{innerIdentationText}* Is end: {IsEnd}\n" +
                                $"{innerIdentationText}* Output: {ChatBotOutput.ToString(2, true)}\n" +
-                               $"{innerIdentationText}* Suggestions: {Suggestions.ToString(3, true)}\n";
+                               $"{innerIdentationText}* Suggestions: {Suggestions?.ToString(3, true)}\n";
 
             return debugMessage;
         }

@@ -151,6 +151,66 @@ namespace Tests
             Directory.Delete(folder, true);
         }
 
+        // An AudioPlayer in a fresh scene that records the items it starts and its end.
+        private static AudioPlayer Player(List<string> events)
+        {
+            EngineHost.Reset();
+            EngineHost.Pace = 0.05f;
+            var player = new AudioPlayer(new GameObject("Audio").AddComponent<EAudioSource>());
+            player.OnAudioPlayerDidStartPlayingOutputData += item => events.Add("start " + item.OutputTextTarget);
+            player.OnAudioPlayerDidEndPlaying += flags => events.Add("done");
+            return player;
+        }
+
+        [Fact]
+        public void AudioPlayerSkipsAnItemWhoseAudioFailsToDownload()
+        {
+            var events = new List<string>();
+            var player = Player(events);
+            string folder = Directory.CreateTempSubdirectory("engine-job-tests").FullName;
+            var data = new OutputData
+            {
+                new OutputDataComponent { OutputTextTarget = "a", OutputAudioURL = "file://" + Path.Combine(folder, "missing.mp3") },
+                new OutputDataComponent { OutputTextTarget = "b", OutputAudioPath = Wav(folder, "b.wav", 0.3f) }
+            };
+
+            EngineHost.Post(() => player.Play(data));
+
+            Assert.True(EngineHost.RunUntil(() => events.Contains("done"), 60));
+            Assert.Equal(new[] { "start b", "done" }, events);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void AudioLoadOfAMissingFileGivesNoClip()
+        {
+            EngineHost.Reset();
+            EngineHost.Pace = 0.05f;
+            var loads = 0;
+            AudioClip clip = null;
+            EngineHost.Post(async () => { clip = await AudioDownloader.Load(Path.Combine(Path.GetTempPath(), "missing-" + Guid.NewGuid() + ".mp3")); loads++; });
+
+            Assert.True(EngineHost.RunUntil(() => loads == 1, 60));
+            Assert.Null(clip);
+        }
+
+        [Fact]
+        public void AudioPlayerStartedAgainDropsTheFormerPlaylistsDownload()
+        {
+            var events = new List<string>();
+            var player = Player(events);
+            string folder = Directory.CreateTempSubdirectory("engine-job-tests").FullName;
+            var former = new OutputData { new OutputDataComponent { OutputTextTarget = "a", OutputAudioURL = "file://" + Wav(folder, "a.wav", 0.3f) } };
+            var data = new OutputData { new OutputDataComponent { OutputTextTarget = "b", OutputAudioPath = Wav(folder, "b.wav", 0.5f) } };
+
+            EngineHost.Post(() => { player.Play(former); player.Play(data); });
+
+            Assert.True(EngineHost.RunUntil(() => events.Contains("done"), 60));
+            EngineHost.Run(1);
+            Assert.Equal(new[] { "start b", "done" }, events);
+            Directory.Delete(folder, true);
+        }
+
         [Fact]
         public void TimingHandlerCallsInsideFramesUntilStopped()
         {

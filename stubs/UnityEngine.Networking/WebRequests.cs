@@ -142,12 +142,17 @@ namespace UnityEngine
         public byte[] bytes => _job.Result?.Data ?? new byte[0];
         public string error => _job.Result?.Error;
 
-        // The clip is returned at once and fills (loadState Loaded) when the download finished.
+        // The clip is returned at once and fills (loadState Loaded) when the download finished, or fails (loadState
+        // Failed) when the request failed.
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
             var clip = new AudioClip { name = Path.GetFileNameWithoutExtension(_url.Split('?')[0]) };
             clip.loadState = AudioDataLoadState.Loading;
-            _job.Task.ContinueWith(t => clip.FillFrom(t.Result.Data));
+            _job.Task.ContinueWith(t =>
+            {
+                if (t.Result.Error != null) clip.loadState = AudioDataLoadState.Failed;
+                else clip.FillFrom(t.Result.Data);
+            });
             return clip;
         }
 

@@ -17,10 +17,10 @@ namespace ValroBex.Core.Audio
 
             await ConnectionChecker.CheckConnectionTask();
 
-            var www = new WWW(url);
+            using var www = new WWW(url);
             var clip = www.GetAudioClip(false, false, audioType);
-            await new WaitUntil(() => clip.loadState == AudioDataLoadState.Loaded);
-            return clip;
+            await new WaitUntil(() => clip.loadState == AudioDataLoadState.Loaded || clip.loadState == AudioDataLoadState.Failed);
+            return clip.loadState == AudioDataLoadState.Loaded ? clip : null;
         }
 
         public static async Task<AudioClip> Load(string path, AudioType audioType = AudioType.MPEG)
@@ -37,10 +37,10 @@ namespace ValroBex.Core.Audio
                 }
             }
 
-            var www = new WWW($"file://{path}");
+            using var www = new WWW($"file://{path}");
             var clip = www.GetAudioClip(false, false, audioType);
-            await new WaitUntil(() => clip.loadState == AudioDataLoadState.Loaded);
-            return clip;
+            await new WaitUntil(() => clip.loadState == AudioDataLoadState.Loaded || clip.loadState == AudioDataLoadState.Failed);
+            return clip.loadState == AudioDataLoadState.Loaded ? clip : null;
         }
     }
 }

@@ -124,6 +124,7 @@ namespace ValroBex.Core.Audio
                 return;
             }
 
+            _cancellationToken?.Cancel();
             _cancellationToken = new CancellationTokenSource();
             
             AudioClip downloadedClip;
@@ -131,7 +132,8 @@ namespace ValroBex.Core.Audio
             {
                 if (System.IO.File.Exists(outputData.OutputAudioPath))
                 {
-                    downloadedClip = await AudioDownloader.Load(outputData.OutputAudioPath);
+                    downloadedClip = await AudioDownloader.Load(outputData.OutputAudioPath)
+                        .WithCancellation(_cancellationToken.Token);
                 }
                 else
                 {
@@ -148,7 +150,8 @@ namespace ValroBex.Core.Audio
                 // if downloaded clip length == 0 the server is probably generating the clip so we must wait
                 if (downloadedClip.length == 0)
                 {
-                    downloadedClip = await AudioDownloader.Download(outputData.OutputAudioURL);
+                    downloadedClip = await AudioDownloader.Download(outputData.OutputAudioURL)
+                        .WithCancellation(_cancellationToken.Token);
                 }
 
                 _audioSource.Play(downloadedClip);

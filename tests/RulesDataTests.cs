@@ -1,4 +1,4 @@
-// Rules the lesson jobs rest on: the chatbot's answers parsed, and AssetBundleHelper's download lists.
+// Rules the lesson jobs rest on: the chatbot's answers parsed, the device's language, and AssetBundleHelper's download lists.
 using System;
 using System.IO;
 using System.Linq;
@@ -8,6 +8,7 @@ using com.ootii.Utilities;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using ValroBex.Core.ChatBot;
+using ValroBex.Foundation;
 using Xunit;
 
 // The app's persistent data folder: a fresh temporary folder for each test.
@@ -56,6 +57,13 @@ public class RulesDataTests : RulesDataFolder
     {
         var response = new ChatBotResponse(JObject.Parse("""{ "outputs": [ { "audio": "fb.mp3" } ] }"""), true);
         Assert.Contains("Audio key: fb.mp3", response.ToString());
+    }
+
+    [Fact]
+    public void DeviceInChineseOrIndonesianGivesThatLanguage()
+    {
+        Assert.Equal((Language.Chinese, Language.Indonesian),
+            (LanguageExtension.ConvertSystemLanguageToLanguage(SystemLanguage.ChineseSimplified), LanguageExtension.ConvertSystemLanguageToLanguage(SystemLanguage.Indonesian)));
     }
 
     private static string Md5(string text) => Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(text)));

@@ -336,6 +336,12 @@ namespace ValroBex.Foundation
                     return Language.Ukrainian;
                 case SystemLanguage.Vietnamese:
                     return Language.Vietnamese;
+                case SystemLanguage.Indonesian:
+                    return Language.Indonesian;
+                case SystemLanguage.Chinese:
+                case SystemLanguage.ChineseSimplified:
+                case SystemLanguage.ChineseTraditional:
+                    return Language.Chinese;
                 default:
                     return Language.None;
             }

@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using Stubs.Servers;
 using UnityEngine;
 using ValroBex.Foundation;
+using ValroBex.Foundation.Extensions;
 using ValroBex.SpeechRecognition;
 using ValroBex.SpeechRecognition.WebRequesters;
 using ValroBex.SpeechSynthesizing;
@@ -13,7 +14,8 @@ using Xunit;
 
 namespace Tests
 {
-    // The speech libraries beside the app: recognition of what the microphone hears, and synthesis, against the stand-in servers.
+    // The speech libraries beside the app: recognition of what the microphone hears, and synthesis, against the stand-in servers;
+    // WAV audio decoded into clips.
     public class SpeechTests
     {
         private const int Chunk = 16000 / 30; // samples the recorder reads per frame
@@ -129,6 +131,44 @@ namespace Tests
             clip.GetData(samples, 0);
             Assert.Contains(samples, sample => Math.Abs(sample) > 0.1f);
             Assert.Equal("HTTP/1.1 400 Bad Request", results.OfType<string>().Single());
+        }
+
+        // A 16 kHz PCM16 WAV of the interleaved samples, with the chunks that follow its data chunk.
+        private static byte[] WavBytes(short channels, short[] samples, byte[] after)
+        {
+            var stream = new MemoryStream();
+            using (var w = new BinaryWriter(stream))
+            {
+                w.Write("RIFF".ToCharArray()); w.Write(36 + samples.Length * 2 + after.Length); w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16); w.Write((short)1); w.Write(channels); w.Write(16000); w.Write(32000 * channels); w.Write((short)(2 * channels)); w.Write((short)16);
+                w.Write("data".ToCharArray()); w.Write(samples.Length * 2);
+                Array.ForEach(samples, w.Write);
+                w.Write(after);
+            }
+            return stream.ToArray();
+        }
+
+        private static float[] Data(AudioClip clip)
+        {
+            var data = new float[clip.samples * clip.channels];
+            clip.GetData(data, 0);
+            return data;
+        }
+
+        [Fact]
+        public void StereoWavGivesAClipWithBothChannels()
+        {
+            var clip = AudioClipExtension.CreateAudioClip(WavBytes(2, new short[] { 8192, -8192, 16384, -16384 }, new byte[0]));
+            Assert.Equal((2, 2), (clip.channels, clip.samples));
+            Assert.Equal(new[] { 0.25f, -0.25f, 0.5f, -0.5f }, Data(clip));
+        }
+
+        [Fact]
+        public void WavDataEndsWhereItsChunkEnds()
+        {
+            var list = "LIST"u8.ToArray().Concat(BitConverter.GetBytes(3)).Concat("abc"u8.ToArray()).ToArray();
+            var clip = AudioClipExtension.CreateAudioClip(WavBytes(1, new short[] { 8192, 16384 }, list));
+            Assert.Equal(new[] { 0.25f, 0.5f }, Data(clip));
         }
     }
 }

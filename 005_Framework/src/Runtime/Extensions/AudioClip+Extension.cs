@@ -74,7 +74,7 @@ namespace ValroBex.Foundation.Extensions
         {
             var result = await BytesToPCMWAVTask(bytes);
             var audioClip = AudioClip.Create("Sound", result.Item1, result.Item3, result.Item2, false);
-            audioClip.SetData(result.Item4, 0);
+            audioClip.SetData(Interleaved(result.Item4, result.Item5), 0);
             return audioClip;
         }
 
@@ -82,7 +82,7 @@ namespace ValroBex.Foundation.Extensions
         {
             var dataSource = BytesToPCMWAV(bytes);
             var audioClip = AudioClip.Create("Sound", dataSource.Item1, dataSource.Item3, dataSource.Item2, false);
-            audioClip.SetData(dataSource.Item4, 0);
+            audioClip.SetData(Interleaved(dataSource.Item4, dataSource.Item5), 0);
             return audioClip;
         }
 
@@ -107,9 +107,10 @@ namespace ValroBex.Foundation.Extensions
                 offset += 4 + dataSize;
             }
 
+            var dataEnd = Math.Min(bytes.Length, offset + 8 + BytesToInt(bytes, offset + 4));
             offset += 8;
 
-            var sampleCount = (bytes.Length - offset) / 2;
+            var sampleCount = (dataEnd - offset) / 2;
 
             if (chanels == 2)
             {
@@ -130,7 +131,7 @@ namespace ValroBex.Foundation.Extensions
 
             var i = 0;
 
-            while (offset < bytes.Length)
+            while (i < sampleCount)
             {
                 sample1[i] = BytesToFloat(bytes[offset], bytes[offset + 1]);
                 offset += 2;
@@ -146,6 +147,12 @@ namespace ValroBex.Foundation.Extensions
 
             var result = new Tuple<int, int, int, float[], float[]>(sampleCount, frequency, chanels, sample1, sample2);
             return result;
+        }
+
+        // The clip's data: the left and right channels alternate in a stereo clip.
+        private static float[] Interleaved(float[] left, float[] right)
+        {
+            return right == null ? left : left.Zip(right, (l, r) => new[] { l, r }).SelectMany(pair => pair).ToArray();
         }
 
         private static float BytesToFloat(byte firstByte, byte secondByte)

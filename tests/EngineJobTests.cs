@@ -91,6 +91,30 @@ namespace Tests
             Assert.Equal(new[] { "enter", "down", "click", "up", "exit" }, events);
         }
 
+        // An input module whose touches leave the screen's overlay UI alone.
+        private sealed class WorldOnlyInputModule : ValroBex.Core.InputSystem.InputModule.XRInputModule
+        {
+            protected override void CustomProcess() => Process(ref _eventData, TouchScreenController, _touchScreenObjectData, false);
+        }
+
+        [Fact]
+        public void ModuleLeavingTheScreenGivesAnOverlayButtonNoEvents()
+        {
+            var button = Ui<UIButton>();
+            var module = UnityEngine.Object.FindObjectOfType<ARInputModule>();
+            module.enabled = false;
+            module.gameObject.AddComponent<WorldOnlyInputModule>();
+            var events = new List<string>();
+            button.OnEnterInteractable.AddListener(_ => events.Add("enter"));
+            button.OnClickInteractable.AddListener(_ => events.Add("click"));
+
+            EngineHost.PointerDown(Tap);
+            EngineHost.PointerUp(Tap);
+            EngineHost.Run(0.2f);
+
+            Assert.Empty(events);
+        }
+
         [Fact]
         public void ViewFadesReachTheirAlphaOverFrames()
         {

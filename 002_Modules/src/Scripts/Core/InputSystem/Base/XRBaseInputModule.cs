@@ -66,7 +66,7 @@ namespace ValroBex.Core.InputSystem.InputModule
             // This is done to emulate a point event/XR raytrace event and not an actual screen position event
             Vector2 vec = controller.PositionPointing;
 
-            eventData.delta = eventData.position - vec;
+            eventData.delta = vec - eventData.position;
             eventData.position = vec;
 
             // Perform raycast to find intersections with world
@@ -83,6 +83,7 @@ namespace ValroBex.Core.InputSystem.InputModule
                     {
                         ExecuteExit(interactionObjectData.HoveredObject, eventData);
                         interactionObjectData.HoveredObject = null;
+                        go = null;
                     }
                 }
                 else

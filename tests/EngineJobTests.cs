@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Player;
 using UnityEngine;
@@ -113,6 +114,16 @@ namespace Tests
             EngineHost.Run(0.2f);
 
             Assert.Empty(events);
+        }
+
+        [Fact]
+        public void ChildrenOfAViewAreAllFoundButNotTheViewItself()
+        {
+            var view = Ui<UIView>();
+            var buttons = new[] { "a", "b" }.Select(name => LessonScene.Ui<UIButton>(view.transform, name, Tap.x, Tap.y, 100, 100)).ToList();
+
+            Assert.Equal(buttons, view.GetComponentsInChildrenAndAwake<UIButton>());
+            Assert.Equal(buttons.Cast<UIView>(), view.GetComponentsInChildrenAndAwake<UIView>());
         }
 
         [Fact]

@@ -47,8 +47,8 @@ namespace ValroBex.Core
         {
             var components = GetComponentsInChildren<T>().ToList();
 
-            // GetComponentInChildren always returns itself as well, so we remove it from the list.
-            components.RemoveAt(0);
+            // GetComponentInChildren returns itself as well when it is of the type, so we remove it from the list.
+            components.Remove(this as T);
             components.ForEach(component => component.Awake());
 
             return components;

@@ -279,5 +279,19 @@ namespace Tests
             Assert.Equal((1, 0, ticksAtStop), (delayed, stopped, ticks));
             Assert.Equal((false, false), (toStop.IsRunning, offFrame));
         }
+
+        [Fact]
+        public void TimingHandlerWithoutIntervalCallsFrameByFrame()
+        {
+            EngineHost.Reset();
+            EngineHost.Pace = 0;
+            var ticks = 0;
+            ValroBex.Foundation.TimingHandler periodic = null;
+            EngineHost.Post(() => periodic = ValroBex.Foundation.TimingHandler.CallPeriodically(0, () => ticks++));
+            EngineHost.Run(0.1f);
+            periodic.Stop();
+
+            Assert.InRange(ticks, 3, 10);
+        }
     }
 }

@@ -108,6 +108,7 @@ namespace ValroBex.Foundation
 
                 while (timesCalled < times)
                 {
+                    if (callInterval == 0) await Task.Yield(); // a call each frame, not all of them at once
                     await Wait(callInterval, action);
                     timesCalled++;
                     if (_cancellationTokenSource.IsCancellationRequested)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace ValroBex.Core.ChatBot
@@ -27,7 +28,14 @@ namespace ValroBex.Core.ChatBot
 
         public ChatBotOutput(JObject json)
         {
-            Add(new ChatBotOutputComponent(json));
+            var outputObject = new ChatBotOutputComponent(json);
+
+            if (!string.IsNullOrEmpty(outputObject.Emoji))
+            {
+                this.Emoji = outputObject.Emoji;
+            }
+
+            Add(outputObject);
         }
 
         public string Emoji { get; } = string.Empty;
@@ -47,7 +55,7 @@ namespace ValroBex.Core.ChatBot
         {
             if (ReferenceEquals(null, other)) return false;
             if (ReferenceEquals(this, other)) return true;
-            return string.Equals(Emoji, other.Emoji);
+            return string.Equals(Emoji, other.Emoji) && this.SequenceEqual(other);
         }
 
         public override bool Equals(object obj)

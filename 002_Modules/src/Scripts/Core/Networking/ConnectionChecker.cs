@@ -59,12 +59,12 @@ namespace ValroBex.Core.Networking
         {
             DebugHelper.Log("Net: ConnectionChecker has started");
             
-            _isStarted = true;
-            
             if (_timer != null)
             {
                 StopChecking();
             }
+
+            _isStarted = true;
 
             _timer = new Timer(1000);
             _timer.AutoReset = true;

@@ -15,6 +15,7 @@ namespace ValroBex.Foundation
                 case RuntimePlatform.OSXEditor:
                 case RuntimePlatform.OSXPlayer:
                     return PlatformType.macOS;
+                case RuntimePlatform.WindowsEditor:
                 case RuntimePlatform.WindowsPlayer:
                     return PlatformType.Windows;
                 default:

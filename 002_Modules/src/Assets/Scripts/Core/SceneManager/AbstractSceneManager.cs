@@ -85,7 +85,11 @@ namespace ValroBex.Core.SceneManager
 
             SceneWillAppear();
 
-            if (ImageBlackScreen == null) return;
+            if (ImageBlackScreen == null)
+            {
+                SceneDidAppear();
+                return;
+            }
             // Fade the black screen
             ImageBlackScreen.FadeOutAnimation(FadeTimeBlackScreen, SceneDidAppear);
         }

@@ -45,7 +45,7 @@ namespace ValroBex.Core.Managers
 
         private async Task<double> CheckInternetSpeed()
         {
-            WebClient client = new WebClient();
+            using WebClient client = new WebClient();
 
             DateTime startTime = DateTime.Now;
 

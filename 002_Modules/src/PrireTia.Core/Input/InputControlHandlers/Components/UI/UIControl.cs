@@ -130,7 +130,7 @@ namespace ValroBex.Core.InputSystem.Components.UI.Selectables {
 			_invisibleInteractable = GetComponent<InvisibleInteractable>();
 			_invisibleInteractable.raycastTarget = true;
 
-			if (TransitionType == TransitionType.Sprite) _spriteOriginal = BackgroundImage?.GetComponent<UnityEngine.UI.Image>().sprite;
+			if (TransitionType == TransitionType.Sprite && BackgroundImage) _spriteOriginal = BackgroundImage.GetComponent<UnityEngine.UI.Image>().sprite;
 		}
 
 		public virtual bool IsOver { get; set; }

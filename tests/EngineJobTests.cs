@@ -17,7 +17,8 @@ using Xunit;
 namespace Tests
 {
     // The engine-side jobs the scene rests on, through the project's own classes: a tap on a UIButton under the AR
-    // input module, UIView fades, AudioPlayer's playlist, TimingHandler's calls on the main thread.
+    // input module (or a module leaving the screen's UI), a view's children, UIView fades, AudioPlayer's playlist and
+    // audio loads, TimingHandler's calls on the main thread.
     public class EngineJobTests
     {
         private static readonly Vector2 Tap = new Vector2(540, 960);

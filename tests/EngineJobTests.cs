@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -21,7 +22,8 @@ using Xunit;
 namespace Tests
 {
     // The engine-side jobs the scene rests on, through the project's own classes: a tap on a UIButton under the AR
-    // input module, UIView fades, AudioPlayer's playlist, TimingHandler's calls on the main thread.
+    // input module (or a module leaving the screen's UI, or one placing an object), a view's children, UIView fades,
+    // AudioPlayer's playlist and audio loads, a download's timeout, TimingHandler's calls on the main thread.
     public class EngineJobTests
     {
         private static readonly Vector2 Tap = new Vector2(540, 960);
@@ -115,6 +117,40 @@ namespace Tests
             Assert.Equal((true, false), (module.Takes(placed.gameObject), module.Takes(new GameObject("Other"))));
         }
 
+        // An input module whose touches leave the screen's overlay UI alone.
+        private sealed class WorldOnlyInputModule : ValroBex.Core.InputSystem.InputModule.XRInputModule
+        {
+            protected override void CustomProcess() => Process(ref _eventData, TouchScreenController, _touchScreenObjectData, false);
+        }
+
+        [Fact]
+        public void ModuleLeavingTheScreenGivesAnOverlayButtonNoEvents()
+        {
+            var button = Ui<UIButton>();
+            var module = UnityEngine.Object.FindObjectOfType<ARInputModule>();
+            module.enabled = false;
+            module.gameObject.AddComponent<WorldOnlyInputModule>();
+            var events = new List<string>();
+            button.OnEnterInteractable.AddListener(_ => events.Add("enter"));
+            button.OnClickInteractable.AddListener(_ => events.Add("click"));
+
+            EngineHost.PointerDown(Tap);
+            EngineHost.PointerUp(Tap);
+            EngineHost.Run(0.2f);
+
+            Assert.Empty(events);
+        }
+
+        [Fact]
+        public void ChildrenOfAViewAreAllFoundButNotTheViewItself()
+        {
+            var view = Ui<UIView>();
+            var buttons = new[] { "a", "b" }.Select(name => LessonScene.Ui<UIButton>(view.transform, name, Tap.x, Tap.y, 100, 100)).ToList();
+
+            Assert.Equal(buttons, view.GetComponentsInChildrenAndAwake<UIButton>());
+            Assert.Equal(buttons.Cast<UIView>(), view.GetComponentsInChildrenAndAwake<UIView>());
+        }
+
         [Fact]
         public void ViewFadesReachTheirAlphaOverFrames()
         {
@@ -175,6 +211,66 @@ namespace Tests
             Directory.Delete(folder, true);
         }
 
+        // An AudioPlayer in a fresh scene that records the items it starts and its end.
+        private static AudioPlayer Player(List<string> events)
+        {
+            EngineHost.Reset();
+            EngineHost.Pace = 0.05f;
+            var player = new AudioPlayer(new GameObject("Audio").AddComponent<EAudioSource>());
+            player.OnAudioPlayerDidStartPlayingOutputData += item => events.Add("start " + item.OutputTextTarget);
+            player.OnAudioPlayerDidEndPlaying += flags => events.Add("done");
+            return player;
+        }
+
+        [Fact]
+        public void AudioPlayerSkipsAnItemWhoseAudioFailsToDownload()
+        {
+            var events = new List<string>();
+            var player = Player(events);
+            string folder = Directory.CreateTempSubdirectory("engine-job-tests").FullName;
+            var data = new OutputData
+            {
+                new OutputDataComponent { OutputTextTarget = "a", OutputAudioURL = "file://" + Path.Combine(folder, "missing.mp3") },
+                new OutputDataComponent { OutputTextTarget = "b", OutputAudioPath = Wav(folder, "b.wav", 0.3f) }
+            };
+
+            EngineHost.Post(() => player.Play(data));
+
+            Assert.True(EngineHost.RunUntil(() => events.Contains("done"), 60));
+            Assert.Equal(new[] { "start b", "done" }, events);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void AudioLoadOfAMissingFileGivesNoClip()
+        {
+            EngineHost.Reset();
+            EngineHost.Pace = 0.05f;
+            var loads = 0;
+            AudioClip clip = null;
+            EngineHost.Post(async () => { clip = await AudioDownloader.Load(Path.Combine(Path.GetTempPath(), "missing-" + Guid.NewGuid() + ".mp3")); loads++; });
+
+            Assert.True(EngineHost.RunUntil(() => loads == 1, 60));
+            Assert.Null(clip);
+        }
+
+        [Fact]
+        public void AudioPlayerStartedAgainDropsTheFormerPlaylistsDownload()
+        {
+            var events = new List<string>();
+            var player = Player(events);
+            string folder = Directory.CreateTempSubdirectory("engine-job-tests").FullName;
+            var former = new OutputData { new OutputDataComponent { OutputTextTarget = "a", OutputAudioURL = "file://" + Wav(folder, "a.wav", 0.3f) } };
+            var data = new OutputData { new OutputDataComponent { OutputTextTarget = "b", OutputAudioPath = Wav(folder, "b.wav", 0.5f) } };
+
+            EngineHost.Post(() => { player.Play(former); player.Play(data); });
+
+            Assert.True(EngineHost.RunUntil(() => events.Contains("done"), 60));
+            EngineHost.Run(1);
+            Assert.Equal(new[] { "start b", "done" }, events);
+            Directory.Delete(folder, true);
+        }
+
         [Fact]
         public void DownloadPastItsTimeoutReportsAnError()
         {
@@ -228,6 +324,20 @@ namespace Tests
 
             Assert.Equal((1, 0, ticksAtStop), (delayed, stopped, ticks));
             Assert.Equal((false, false), (toStop.IsRunning, offFrame));
+        }
+
+        [Fact]
+        public void TimingHandlerWithoutIntervalCallsFrameByFrame()
+        {
+            EngineHost.Reset();
+            EngineHost.Pace = 0;
+            var ticks = 0;
+            ValroBex.Foundation.TimingHandler periodic = null;
+            EngineHost.Post(() => periodic = ValroBex.Foundation.TimingHandler.CallPeriodically(0, () => ticks++));
+            EngineHost.Run(0.1f);
+            periodic.Stop();
+
+            Assert.InRange(ticks, 3, 10);
         }
     }
 }

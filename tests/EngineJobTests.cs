@@ -331,13 +331,20 @@ namespace Tests
         {
             EngineHost.Reset();
             EngineHost.Pace = 0;
-            var ticks = 0;
+            int ticks = 0, coreTicks = 0;
             ValroBex.Foundation.TimingHandler periodic = null;
-            EngineHost.Post(() => periodic = ValroBex.Foundation.TimingHandler.CallPeriodically(0, () => ticks++));
+            TimingHandler corePeriodic = null;
+            EngineHost.Post(() =>
+            {
+                periodic = ValroBex.Foundation.TimingHandler.CallPeriodically(0, () => ticks++);
+                corePeriodic = TimingHandler.CallPeriodically(0, () => coreTicks++);
+            });
             EngineHost.Run(0.1f);
             periodic.Stop();
+            corePeriodic.Stop();
 
             Assert.InRange(ticks, 3, 10);
+            Assert.InRange(coreTicks, 3, 10);
         }
     }
 }

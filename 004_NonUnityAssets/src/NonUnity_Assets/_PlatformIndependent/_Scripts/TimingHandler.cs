@@ -118,6 +118,7 @@ namespace ValroBex.Core
 
 				while (timesCalled < times)
 				{
+					if (callInterval == 0) await Task.Yield(); // a call each frame, not all of them at once
 					await Wait(callInterval, action);
 					timesCalled++;
 

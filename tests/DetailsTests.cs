@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using ValroBex.AR.SceneManager;
 using ValroBex.Objects;
 using ValroBex.SpawnObjects;
 using Xunit;
@@ -10,13 +11,20 @@ namespace Tests
     // The details of the car the example lesson spawns: words from ObjectDetails.db, discovered by the camera's ray.
     public class DetailsTests
     {
+        // The example lesson with the assistant placed, once the car and its details manager stand.
+        private static DetailsManager SpawnedDetails(out ARLessonSceneManager manager)
+        {
+            var scene = manager = SceneRun.Open("host-lesson.json");
+            SceneRun.PlaceFemale(scene);
+            DetailsManager details = null;
+            SceneRun.RunUntil(() => (details = Object.FindObjectOfType<DetailsManager>()) && scene.TooltipView.Alpha == 1);
+            return details;
+        }
+
         [Fact]
         public void CameraAtAnItemShowsItsDatabaseWordAndCountsItOnce()
         {
-            var manager = SceneRun.Open("host-lesson.json");
-            SceneRun.PlaceFemale(manager);
-            DetailsManager details = null;
-            SceneRun.RunUntil(() => (details = Object.FindObjectOfType<DetailsManager>()) && manager.TooltipView.Alpha == 1);
+            var details = SpawnedDetails(out var manager);
             var plays = 0;
             details.AudioSource.AudioClipDidPlay += clip => plays++;
             var door = details.DetailsItems.Single(item => item.Text == "Door");
@@ -41,10 +49,7 @@ namespace Tests
         [Fact]
         public void TapOnTheObjectBeforeAnyItemWasSeenPlaysNothing()
         {
-            var manager = SceneRun.Open("host-lesson.json");
-            SceneRun.PlaceFemale(manager);
-            DetailsManager details = null;
-            SceneRun.RunUntil(() => (details = Object.FindObjectOfType<DetailsManager>()) && manager.TooltipView.Alpha == 1);
+            var details = SpawnedDetails(out _);
             var plays = 0;
             details.AudioSource.AudioClipDidPlay += clip => plays++;
             var camera = Camera.main.transform;

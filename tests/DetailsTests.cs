@@ -67,7 +67,7 @@ namespace Tests
             EngineHost.Reset();
             string persistent = Application.persistentDataPath;
             Application.persistentDataPath = Directory.CreateTempSubdirectory("details-db").FullName;
-            Application.streamingAssetsPath = Path.Combine(SceneRun.DataFolder(), "..", "..", "011_Assets", "StreamingAssets");
+            Application.streamingAssetsPath = Path.Combine(SceneRun.DataFolder(), "..", "..", "StreamingAssets");
             new DBManager().CloseConnection();
             Assert.Equal(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "ObjectDetails.db")),
                 File.ReadAllBytes(Path.Combine(AssetBundleHelper.GetARResourcePath(), "ObjectDetails.db")));

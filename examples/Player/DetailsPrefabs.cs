@@ -22,7 +22,7 @@ namespace Player
     {
         public static void Build(ARLessonSceneManager manager, Transform canvas)
         {
-            Application.streamingAssetsPath = Path.GetFullPath(Path.Combine(SourceFolder(), "..", "..", "011_Assets", "StreamingAssets"));
+            Application.streamingAssetsPath = Path.GetFullPath(Path.Combine(SourceFolder(), "..", "..", "StreamingAssets"));
             var prefabs = new GameObject("DetailsPrefabs");
             prefabs.SetActive(false);
 

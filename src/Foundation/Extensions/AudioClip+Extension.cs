@@ -13,23 +13,16 @@ namespace ValroBex.Foundation.Extensions
 
             audioClip.GetData(chunk, lastSample);
 
-            var rms = 0f;
             var sum = chunk.Sum(sample => Mathf.Pow(sample, 2));
 
-            rms = Mathf.Sqrt(sum / chunk.Length);
-
-            return rms;
+            return Mathf.Sqrt(sum / chunk.Length);
         }
 
         public static float GetRms(this AudioClip audioClip, float[] samples)
         {
-            var rms = 0f;
-            var sampleSum = 0f;
+            var sampleSum = samples.Sum(sample => Mathf.Pow(sample, 2));
 
-            sampleSum = samples.Sum(sample => Mathf.Pow(sample, 2));
-            rms = Mathf.Sqrt(sampleSum / samples.Length);
-
-            return rms;
+            return Mathf.Sqrt(sampleSum / samples.Length);
         }
 
         public static float[] GetSamples(this AudioClip audioClip, int chunkSize, int lastSample)

@@ -110,36 +110,35 @@ namespace ValroBex.Foundation.Extensions
                 sampleCount /= 2;
             }
 
-            var sample1 = new float[sampleCount];
+            var leftSamples = new float[sampleCount];
 
-            float[] sample2;
+            float[] rightSamples;
             if (chanels == 2)
             {
-                sample2 = new float[sampleCount];
+                rightSamples = new float[sampleCount];
             }
             else
             {
-                sample2 = null;
+                rightSamples = null;
             }
 
             var i = 0;
 
             while (i < sampleCount)
             {
-                sample1[i] = BytesToFloat(bytes[offset], bytes[offset + 1]);
+                leftSamples[i] = BytesToFloat(bytes[offset], bytes[offset + 1]);
                 offset += 2;
 
                 if (chanels == 2)
                 {
-                    sample2[i] = BytesToFloat(bytes[offset], bytes[offset + 1]);
+                    rightSamples[i] = BytesToFloat(bytes[offset], bytes[offset + 1]);
                     offset += 2;
                 }
 
                 i++;
             }
 
-            var result = new Tuple<int, int, int, float[], float[]>(sampleCount, frequency, chanels, sample1, sample2);
-            return result;
+            return new Tuple<int, int, int, float[], float[]>(sampleCount, frequency, chanels, leftSamples, rightSamples);
         }
 
         // The clip's data: the left and right channels alternate in a stereo clip.
@@ -150,8 +149,8 @@ namespace ValroBex.Foundation.Extensions
 
         private static float BytesToFloat(byte firstByte, byte secondByte)
         {
-            var s = (short)(secondByte << 8 | firstByte);
-            return s / 32768.0F;
+            var sample = (short)(secondByte << 8 | firstByte);
+            return sample / 32768.0F;
         }
 
         private static int BytesToInt(byte[] bytes, int offset = 0)

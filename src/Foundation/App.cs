@@ -8,8 +8,7 @@ namespace ValroBex.Foundation
         {
             get
             {
-                var unityPlatform = Application.platform;
-                return unityPlatform.ToPlatformType();
+                return Application.platform.ToPlatformType();
             }
         }
     }

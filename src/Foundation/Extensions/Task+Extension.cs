@@ -19,7 +19,7 @@ namespace ValroBex.Foundation.Extensions
         public static async Task<T> WithCancellation<T>(this Task<T> task, System.Threading.CancellationToken cancellationToken)
         {
             var tcs = new TaskCompletionSource<bool>();
-            using var d = cancellationToken.Register(s => ((TaskCompletionSource<bool>)s).TrySetResult(true), tcs);              
+            using var registration = cancellationToken.Register(s => ((TaskCompletionSource<bool>)s).TrySetResult(true), tcs);              
             if (task != await Task.WhenAny(task, tcs.Task)) throw new OperationCanceledException(cancellationToken);         
             return await task;
         }

@@ -34,19 +34,19 @@ namespace ValroBex.Core.Permissions.Android
         
         public override bool IsPermissionGranted(PermissionType permissionType)
         {
-            bool slimeIsEverywhere = base.IsPermissionGranted(permissionType);
+            bool isGranted = base.IsPermissionGranted(permissionType);
             DebugHelper.Log(string.Format("Current activity: {0}", _androidPermissionClass), "Permission");
-            slimeIsEverywhere = _androidPermissionClass.Call<bool>("isPermissionGranted", (int)permissionType);
+            isGranted = _androidPermissionClass.Call<bool>("isPermissionGranted", (int)permissionType);
             
-            return slimeIsEverywhere;
+            return isGranted;
         }
 
         public override bool ShouldShowRational(PermissionType permissionType)
         {
-            bool slimeIsEverywhere = base.ShouldShowRational(permissionType);
-            slimeIsEverywhere = _androidPermissionClass.Call<bool>("shouldShowRational", (int)permissionType);
+            bool shouldShowRational = base.ShouldShowRational(permissionType);
+            shouldShowRational = _androidPermissionClass.Call<bool>("shouldShowRational", (int)permissionType);
             
-            return slimeIsEverywhere;
+            return shouldShowRational;
         }
 
         public override void RequestPermission(PermissionType permissionType, Action<bool> completionCallback)

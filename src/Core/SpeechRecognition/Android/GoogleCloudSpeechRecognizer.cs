@@ -151,11 +151,11 @@ namespace ValroBex.Core.SpeechRecognition.Android
                 });
             }
 
-            public void onError(string errorMessage, int aRandomIntBecauseICantHaveAnErrorCode)
+            public void onError(string errorMessage, int errorCode)
             {
                 Task.RunInMainThread(() =>
                 {
-                    DidReceiveError?.Invoke(errorMessage, aRandomIntBecauseICantHaveAnErrorCode);
+                    DidReceiveError?.Invoke(errorMessage, errorCode);
                 });
             }
 
@@ -179,7 +179,7 @@ namespace ValroBex.Core.SpeechRecognition.Android
             {
                 Task.RunInMainThread(() =>
                 {
-                    DidUpdateVolume?.Invoke((double)volume);
+                    DidUpdateVolume?.Invoke(volume);
                 });
             }
         }

@@ -31,8 +31,7 @@ namespace ValroBex.Core.Android.Helpers
 
         public static void AddToGallery(string imagePath)
         {
-            var classObj = new AndroidJavaClass("android.media.MediaScannerConnection");
-            classObj.CallStatic("scanFile", GetApplicationContext(), new string[] { imagePath }, null, null);
+            new AndroidJavaClass("android.media.MediaScannerConnection").CallStatic("scanFile", GetApplicationContext(), new string[] { imagePath }, null, null);
         }
     }
 }

@@ -20,8 +20,7 @@ namespace ValroBex.BelviFen.Analytics.Android
 
         public AndroidAnalytics()
         {
-            int sourceId = _androidObject.Get<int>("sourceID");
-            SourceId = (ARSources)sourceId;
+            SourceId = (ARSources)_androidObject.Get<int>("sourceID");
         }
 
         public override void SendAnalyticsMessage(AnalyticsType type, JObject analyticsPayload)

@@ -22,8 +22,7 @@ namespace ValroBex.Core.Android
         {
             get
             {
-                string lang = _androidJavaObject.Get<string>("motherLang");
-                return LanguageExtension.LanguageFromCode(lang);
+                return LanguageExtension.LanguageFromCode(_androidJavaObject.Get<string>("motherLang"));
             }
         }
 
@@ -31,8 +30,7 @@ namespace ValroBex.Core.Android
         {
             get
             {
-                string lang = _androidJavaObject.Get<string>("targetLang");
-                return LanguageExtension.LanguageFromCode(lang);
+                return LanguageExtension.LanguageFromCode(_androidJavaObject.Get<string>("targetLang"));
             }
         }
 

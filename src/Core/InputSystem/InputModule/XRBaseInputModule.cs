@@ -188,7 +188,7 @@ namespace ValroBex.Core.InputSystem.InputModule
         protected GameObject ExecuteEnter(GameObject gameObject, XREventData eventData)
         {
             var newEventHandler = ExecuteEvents.ExecuteHierarchy<IHoverEventHandler>(gameObject, eventData,
-                (handler, data) => { ((IHoverEventHandler) handler).OnEnter(eventData); });
+                (handler, data) => { handler.OnEnter(eventData); });
 
             return newEventHandler;
         }
@@ -196,7 +196,7 @@ namespace ValroBex.Core.InputSystem.InputModule
         protected GameObject ExecuteExit(GameObject gameObject, XREventData eventData)
         {
             var newEventHandler = ExecuteEvents.ExecuteHierarchy<IHoverEventHandler>(gameObject, eventData,
-                (handler, data) => ((IHoverEventHandler) handler).OnExit(eventData));
+                (handler, data) => handler.OnExit(eventData));
 
             return newEventHandler;
         }
@@ -207,7 +207,7 @@ namespace ValroBex.Core.InputSystem.InputModule
                 return null;
 
             var newEventHandler = ExecuteEvents.ExecuteHierarchy<IPressEventHandler>(gameObject, eventData,
-                (handler, data) => { ((IPressEventHandler) handler).OnDown(eventData); });
+                (handler, data) => { handler.OnDown(eventData); });
 
             Select(newEventHandler);
             return newEventHandler;
@@ -221,7 +221,7 @@ namespace ValroBex.Core.InputSystem.InputModule
             ClearSelection();
 
             var newEventHandler = ExecuteEvents.ExecuteHierarchy<IPressEventHandler>(gameObject, eventData,
-                (handler, data) => { ((IPressEventHandler) handler).OnUp(eventData); });
+                (handler, data) => { handler.OnUp(eventData); });
 
             return newEventHandler;
         }
@@ -232,7 +232,7 @@ namespace ValroBex.Core.InputSystem.InputModule
                 return null;
 
             var newEventHandler = ExecuteEvents.ExecuteHierarchy<IClickEventHandler>(gameObject, eventData,
-                (handler, data) => { ((IClickEventHandler) handler).OnClick(eventData); });
+                (handler, data) => { handler.OnClick(eventData); });
 
             return newEventHandler;
         }

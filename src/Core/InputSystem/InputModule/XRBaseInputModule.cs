@@ -119,7 +119,6 @@ namespace ValroBex.Core.InputSystem.InputModule
 
                 interactionObjectData.HoveredObject = go;
                 interactionObjectData.SelectedObject = null;
-                interactionObjectData.SelectedObject = null;
             }
 
             if (controller.IsClickDown)

@@ -64,10 +64,10 @@ namespace ValroBex.Core.InputSystem.InputModule
             eventData.Controller = controller;
 
             // This is done to emulate a point event/XR raytrace event and not an actual screen position event
-            Vector2 vec = controller.PositionPointing;
+            Vector2 pointerPosition = controller.PositionPointing;
 
-            eventData.delta = vec - eventData.position;
-            eventData.position = vec;
+            eventData.delta = pointerPosition - eventData.position;
+            eventData.position = pointerPosition;
 
             // Perform raycast to find intersections with world
             eventSystem.RaycastAll(eventData, m_RaycastResultCache);

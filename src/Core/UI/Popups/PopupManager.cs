@@ -37,9 +37,9 @@ namespace ValroBex.Core.UI.Popups
         
         public T GetPopup<T>(string popupName, bool hidden = false) where T : Popup
         {
-            GameObject pop = GetPopup(popupName);
+            GameObject popupObject = GetPopup(popupName);
 
-            T popup = pop.GetComponent<T>();
+            T popup = popupObject.GetComponent<T>();
 
             popup.Alpha = 0f;
 

@@ -48,9 +48,9 @@ namespace ValroBex.Core.UI.Popups
             {
                 _sequence.Kill();
 
-                foreach (UIImage wifiWaves in WifiWaves)
+                foreach (UIImage wifiWave in WifiWaves)
                 {
-                    wifiWaves.Alpha = 1.0f;
+                    wifiWave.Alpha = 1.0f;
                 }
 
                 ButtonOK.FadeInAnimation();
@@ -71,9 +71,9 @@ namespace ValroBex.Core.UI.Popups
             ButtonOK.FadeOutAnimation();
             ImageCrossLine.FadeOutAnimation();
 
-            foreach (UIImage wifiWaves in WifiWaves)
+            foreach (UIImage wifiWave in WifiWaves)
             {
-                wifiWaves.Alpha = 0.5f;
+                wifiWave.Alpha = 0.5f;
             }
 
             _sequence = DOTween.Sequence();

@@ -3,9 +3,9 @@ using JetBrains.Annotations;
 namespace ValroBex.Core.InputSystem.Cursor
 {
     /// <summary>
-    /// Base Cursor class that defines the basic interface all Raycast cursors like <see cref="GazeCursor"/> types must implement.
+    /// Base Cursor class that defines the basic interface all Raycast cursors like <see cref="TargetCursor"/> types must implement.
     /// A Cursor is a 3D gameobject that is shown in space by the <see cref="ValroBex.Core.InputSystem.Controller.AbstractController"/>
-    /// based on the <see cref="ValroBex.Core.InputSystem.InputModule.AbstractInputModule"/> raycasting results.
+    /// based on the <see cref="ValroBex.Core.InputSystem.InputModule.XRInputModule"/> raycasting results.
     /// </summary>
     public abstract class AbstractCursor : AbstractSceneObject
     {

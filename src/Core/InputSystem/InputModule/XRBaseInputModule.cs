@@ -64,10 +64,10 @@ namespace ValroBex.Core.InputSystem.InputModule
             eventData.Controller = controller;
 
             // This is done to emulate a point event/XR raytrace event and not an actual screen position event
-            Vector2 vec = controller.PositionPointing;
+            Vector2 pointerPosition = controller.PositionPointing;
 
-            eventData.delta = vec - eventData.position;
-            eventData.position = vec;
+            eventData.delta = pointerPosition - eventData.position;
+            eventData.position = pointerPosition;
 
             // Perform raycast to find intersections with world
             eventSystem.RaycastAll(eventData, m_RaycastResultCache);
@@ -118,7 +118,6 @@ namespace ValroBex.Core.InputSystem.InputModule
                 }
 
                 interactionObjectData.HoveredObject = go;
-                interactionObjectData.SelectedObject = null;
                 interactionObjectData.SelectedObject = null;
             }
 
@@ -188,7 +187,7 @@ namespace ValroBex.Core.InputSystem.InputModule
         protected GameObject ExecuteEnter(GameObject gameObject, XREventData eventData)
         {
             var newEventHandler = ExecuteEvents.ExecuteHierarchy<IHoverEventHandler>(gameObject, eventData,
-                (handler, data) => { ((IHoverEventHandler) handler).OnEnter(eventData); });
+                (handler, data) => { handler.OnEnter(eventData); });
 
             return newEventHandler;
         }
@@ -196,7 +195,7 @@ namespace ValroBex.Core.InputSystem.InputModule
         protected GameObject ExecuteExit(GameObject gameObject, XREventData eventData)
         {
             var newEventHandler = ExecuteEvents.ExecuteHierarchy<IHoverEventHandler>(gameObject, eventData,
-                (handler, data) => ((IHoverEventHandler) handler).OnExit(eventData));
+                (handler, data) => handler.OnExit(eventData));
 
             return newEventHandler;
         }
@@ -207,7 +206,7 @@ namespace ValroBex.Core.InputSystem.InputModule
                 return null;
 
             var newEventHandler = ExecuteEvents.ExecuteHierarchy<IPressEventHandler>(gameObject, eventData,
-                (handler, data) => { ((IPressEventHandler) handler).OnDown(eventData); });
+                (handler, data) => { handler.OnDown(eventData); });
 
             Select(newEventHandler);
             return newEventHandler;
@@ -221,7 +220,7 @@ namespace ValroBex.Core.InputSystem.InputModule
             ClearSelection();
 
             var newEventHandler = ExecuteEvents.ExecuteHierarchy<IPressEventHandler>(gameObject, eventData,
-                (handler, data) => { ((IPressEventHandler) handler).OnUp(eventData); });
+                (handler, data) => { handler.OnUp(eventData); });
 
             return newEventHandler;
         }
@@ -232,7 +231,7 @@ namespace ValroBex.Core.InputSystem.InputModule
                 return null;
 
             var newEventHandler = ExecuteEvents.ExecuteHierarchy<IClickEventHandler>(gameObject, eventData,
-                (handler, data) => { ((IClickEventHandler) handler).OnClick(eventData); });
+                (handler, data) => { handler.OnClick(eventData); });
 
             return newEventHandler;
         }

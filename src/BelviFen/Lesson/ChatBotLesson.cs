@@ -332,9 +332,7 @@ namespace ValroBex.BelviFen.Lesson
                 return null;
             }
             www.LoadImageIntoTexture(emojiTexture);
-            Sprite sprite = Sprite.Create(emojiTexture, new Rect(0, 0, emojiTexture.width, emojiTexture.height), new Vector2(.5f, .5f));
-  
-            return sprite;
+            return Sprite.Create(emojiTexture, new Rect(0, 0, emojiTexture.width, emojiTexture.height), new Vector2(.5f, .5f));
         }
         private async void HandleAnalyzerDidFinishFallback(ChatBotResponse chatBotResponse)
         {

@@ -38,8 +38,7 @@ namespace ValroBex.BelviFen.Lesson
 
         public static AbstractLesson CreateLesson(JSONNode lessonJSON, Language motherLanguage, Language targetLanguage)
         {
-            var newLesson = new LearningLesson(lessonJSON.ToString());
-            return newLesson;
+            return new LearningLesson(lessonJSON.ToString());
         }
 
         public static async System.Threading.Tasks.Task<LearningLesson> GetLesson(int lessonID, Language motherLanguage, Language targetLanguage, string authKey, System.Collections.Generic.List<AssetBundleHelper.DownloadBundle> assetsToDownload, bool isStartedFromCategory = false, string userAgent = "")

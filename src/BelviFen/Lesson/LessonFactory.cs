@@ -110,30 +110,30 @@ namespace ValroBex.BelviFen.Lesson
                 {
                     using var lessonWebClient = new HttpWebClient();
                     var lessonData = await lessonWebClient.DownloadStringTaskAsync(resourceUrl);
-                    var lessonData2 = JSONNode.Parse(lessonData);
+                    var lessonJSONNode = JSONNode.Parse(lessonData);
 
-                    var lesson = lessonData2["intro"];
+                    var lesson = lessonJSONNode["intro"];
                     if(lesson.Count > 0) chatBotLesson.IntroNoCardsComment = new LearningLesson(lesson.ToString());
                     
-                    lesson = lessonData2["intro2"];
+                    lesson = lessonJSONNode["intro2"];
                     if(lesson.Count > 0) chatBotLesson.IntroCardsComment = new LearningLesson(lesson.ToString());
                     
-                    lesson = lessonData2["outro"];
+                    lesson = lessonJSONNode["outro"];
                     if(lesson.Count > 0) chatBotLesson.OutroComment = new LearningLesson(lesson.ToString());
 
-                    chatBotLesson.Version = lessonData2["version"].AsInt <= 0 ? 1 : lessonData2["version"].AsInt;
-                    chatBotLesson.OutfitName = (string)lessonData2["outfit"];
+                    chatBotLesson.Version = lessonJSONNode["version"].AsInt <= 0 ? 1 : lessonJSONNode["version"].AsInt;
+                    chatBotLesson.OutfitName = (string)lessonJSONNode["outfit"];
 
-                    var baseURL = (string)lessonData2["intro"]["baseURL"];
+                    var baseURL = (string)lessonJSONNode["intro"]["baseURL"];
 
-                    if (string.IsNullOrEmpty(baseURL)) baseURL = (string)lessonData2["intro2"]["baseURL"];
+                    if (string.IsNullOrEmpty(baseURL)) baseURL = (string)lessonJSONNode["intro2"]["baseURL"];
 
-                    if (string.IsNullOrEmpty(baseURL)) baseURL = (string)lessonData2["outro"]["baseURL"];
+                    if (string.IsNullOrEmpty(baseURL)) baseURL = (string)lessonJSONNode["outro"]["baseURL"];
                     
                     DebugHelper.Log($"PRIRETIA: Base URL: {baseURL}", string.Empty);
 
                     string UrlToSend;
-                    foreach (JSONNode item in lessonData2["inputFeedback"].AsArray)
+                    foreach (JSONNode item in lessonJSONNode["inputFeedback"].AsArray)
                     {
                         string trimedUrl = (string)item["url"];
                         if (string.IsNullOrEmpty(baseURL))

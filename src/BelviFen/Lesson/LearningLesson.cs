@@ -189,11 +189,11 @@ namespace ValroBex.BelviFen.Lesson
         {
             if (correctFeedbacks.Count > 0)
             {
-                List<Feedback> possibleFallbacks = correctFeedbacks.FindAll(feedback => feedback.QuizType == quiz.Type);
+                List<Feedback> possibleFeedbacks = correctFeedbacks.FindAll(feedback => feedback.QuizType == quiz.Type);
 
-                if (possibleFallbacks.Count > 0)
+                if (possibleFeedbacks.Count > 0)
                 {
-                    Feedback feedback = possibleFallbacks[new System.Random().Next(possibleFallbacks.Count)];
+                    Feedback feedback = possibleFeedbacks[new System.Random().Next(possibleFeedbacks.Count)];
                     delegateImplementation.lessonReachedSuccess(this, new OutputData()
                     {
                         new OutputDataComponent()

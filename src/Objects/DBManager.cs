@@ -58,15 +58,15 @@ namespace ValroBex.Objects
                     }
                 }
                 using IDataReader reader = _databaseCommand.ExecuteReader();
-                string playerText = string.Empty;
+                string text = string.Empty;
                 while (reader.Read())
                 {
-                    playerText = reader.GetString(0);
+                    text = reader.GetString(0);
                 }
 
                 reader.Close();
                 _databaseCommand.Dispose();
-                return playerText;
+                return text;
             }
 
             return string.Empty;

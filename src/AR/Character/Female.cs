@@ -193,9 +193,9 @@ namespace ValroBex.AR.Character
                 //Random animations
                 if (ShouldPlayRandomAnimations)
                 {
-                    var output = await AudioPlayer.CalculateOutputDuration();
-                    DebugHelper.Log($"Length of total audio:{output} seconds", string.Empty);
-                    if (output > 10f)
+                    var outputDuration = await AudioPlayer.CalculateOutputDuration();
+                    DebugHelper.Log($"Length of total audio:{outputDuration} seconds", string.Empty);
+                    if (outputDuration > 10f)
                     {
                         if (_randomSpeakingAnimationHandler != null)
                         {

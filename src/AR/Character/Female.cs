@@ -555,7 +555,7 @@ namespace ValroBex.AR.Character
             SkinnedMeshRenderer meshRenderer = GetComponentInChildren<SkinnedMeshRenderer>();
             Mesh mesh = GetComponentInChildren<SkinnedMeshRenderer>().sharedMesh;
 
-            for (int i = mesh.blendShapeCount, j = 0; j < i; j++)
+            for (int blendShapeCount = mesh.blendShapeCount, j = 0; j < blendShapeCount; j++)
             {
                 float currentWeight = meshRenderer.GetBlendShapeWeight(j);
                 int index = j;

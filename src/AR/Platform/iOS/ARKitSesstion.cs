@@ -148,10 +148,10 @@ namespace ValroBex.AR.Platform.iOS
                 raycastFilter |= ARHitTestResultType.ARHitTestResultTypeEstimatedVerticalPlane;
             }
 
-            System.Collections.Generic.List<ARHitTestResult> factoryResults = _nativeInterface.HitTest(point, raycastFilter);
-            if (factoryResults.Count > 0)
+            System.Collections.Generic.List<ARHitTestResult> hitResults = _nativeInterface.HitTest(point, raycastFilter);
+            if (hitResults.Count > 0)
             {
-                foreach (ARHitTestResult result in factoryResults)
+                foreach (ARHitTestResult result in hitResults)
                 {
                     if (result.isValid)
                     {

@@ -71,11 +71,11 @@ namespace ValroBex.AR.UI
         private void SetupShareImageButton()
         {
             ShareButton.Alpha = 0;
-            string nativeShareIconAndroid = "UI/ScreenshotShare/share_icon_Apple";
+            string shareIconPath = "UI/ScreenshotShare/share_icon_Apple";
 #if UNITY_ANDROID
-            nativeShareIconAndroid = "UI/ScreenshotShare/share_icon_Google";
+            shareIconPath = "UI/ScreenshotShare/share_icon_Google";
 #endif
-            ShareButtonImage.Sprite = Resources.Load<Sprite>(nativeShareIconAndroid);
+            ShareButtonImage.Sprite = Resources.Load<Sprite>(shareIconPath);
             ShareButton.OnClickInteractable.AddListener((IInteractable button) =>
             {
                 NativeShare.ShareImage(_screenImage);
@@ -85,11 +85,11 @@ namespace ValroBex.AR.UI
         private void SetupSaveImageButton()
         {
             SaveButton.Alpha = 0;
-            string nativeShareIconAndroid = "UI/ScreenshotShare/save_icon_Apple";
+            string saveIconPath = "UI/ScreenshotShare/save_icon_Apple";
 #if UNITY_ANDROID
-            nativeShareIconAndroid = "UI/ScreenshotShare/save_icon_Google";
+            saveIconPath = "UI/ScreenshotShare/save_icon_Google";
 #endif
-            SaveButtonImage.Sprite = Resources.Load<Sprite>(nativeShareIconAndroid);
+            SaveButtonImage.Sprite = Resources.Load<Sprite>(saveIconPath);
             SaveButton.OnClickInteractable.AddListener((IInteractable button) =>
             {
                 DebugHelper.Log("SAve pressed");

@@ -114,7 +114,7 @@ namespace ValroBex.AR.UI
             });
         }
 
-        private void ClosePreview(IInteractable arg0)
+        private void ClosePreview(IInteractable button)
         {
             ScreenshotCanvas.alpha = 0;
             UIScreenCanvas.alpha = 1;

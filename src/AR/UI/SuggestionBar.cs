@@ -259,7 +259,7 @@ namespace ValroBex.AR.UI
             SuggestionButtons.ForEach(bubble =>
             {
                 var position = bubble.RectTransform.anchoredPosition;
-                var padding = (bubble.Transform.parent.parent.GetComponent<VerticalLayoutGroup>() as LayoutGroup).padding;
+                var padding = bubble.Transform.parent.parent.GetComponent<VerticalLayoutGroup>().padding;
                 position.x = -bubble.RectTransform.rect.width / 2f - padding.left;
                 bubble.RectTransform.anchoredPosition = position;
             });

@@ -265,9 +265,9 @@ namespace ValroBex.AR.UI
             });
         }
         
-        private void HandleSpeechBubbleClick(IInteractable arg0)
+        private void HandleSpeechBubbleClick(IInteractable button)
         {
-            var index = _randomSuggestionBubbleMap[arg0 as SpeechBubble];
+            var index = _randomSuggestionBubbleMap[button as SpeechBubble];
             if (index >= 0)
             {
                 var outputData = _suggestions[index];

@@ -43,7 +43,7 @@ namespace ValroBex.AR.UI
         private EAudioSource _audioSource;
         private AudioPlayer _audioPlayer;
 
-        private Dictionary<SpeechBubble, int> _randomSuggestionBubbleMap = new Dictionary<SpeechBubble, int>();
+        private Dictionary<SpeechBubble, int> _suggestionIndexByBubble = new Dictionary<SpeechBubble, int>();
         #endregion
 
         #region Properties
@@ -57,11 +57,11 @@ namespace ValroBex.AR.UI
             set
             {
                 _suggestions = value;
-                _randomSuggestionBubbleMap.Clear();
+                _suggestionIndexByBubble.Clear();
                 for (int i = 0; i < SuggestionButtons.Count; i++)
                 {
                     SuggestionButtons[i].IsValid = i < value.Count && value[i].Count > 0;
-                    _randomSuggestionBubbleMap[SuggestionButtons[i]] = SuggestionButtons[i].IsValid ? i : -1;
+                    _suggestionIndexByBubble[SuggestionButtons[i]] = SuggestionButtons[i].IsValid ? i : -1;
                     if (SuggestionButtons[i].IsValid) SuggestionButtons[i].Show(value[i][0], false);
                 }
                 ShowSuggestionAnimated(0);
@@ -267,7 +267,7 @@ namespace ValroBex.AR.UI
         
         private void HandleSpeechBubbleClick(IInteractable button)
         {
-            var index = _randomSuggestionBubbleMap[button as SpeechBubble];
+            var index = _suggestionIndexByBubble[button as SpeechBubble];
             if (index >= 0)
             {
                 var outputData = _suggestions[index];

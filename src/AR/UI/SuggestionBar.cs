@@ -43,7 +43,7 @@ namespace ValroBex.AR.UI
         private EAudioSource _audioSource;
         private AudioPlayer _audioPlayer;
 
-        private Dictionary<SpeechBubble, int> _randomSuggestionBubbleMap = new Dictionary<SpeechBubble, int>();
+        private Dictionary<SpeechBubble, int> _suggestionIndexByBubble = new Dictionary<SpeechBubble, int>();
         #endregion
 
         #region Properties
@@ -57,11 +57,11 @@ namespace ValroBex.AR.UI
             set
             {
                 _suggestions = value;
-                _randomSuggestionBubbleMap.Clear();
+                _suggestionIndexByBubble.Clear();
                 for (int i = 0; i < SuggestionButtons.Count; i++)
                 {
                     SuggestionButtons[i].IsValid = i < value.Count && value[i].Count > 0;
-                    _randomSuggestionBubbleMap[SuggestionButtons[i]] = SuggestionButtons[i].IsValid ? i : -1;
+                    _suggestionIndexByBubble[SuggestionButtons[i]] = SuggestionButtons[i].IsValid ? i : -1;
                     if (SuggestionButtons[i].IsValid) SuggestionButtons[i].Show(value[i][0], false);
                 }
                 ShowSuggestionAnimated(0);
@@ -259,15 +259,15 @@ namespace ValroBex.AR.UI
             SuggestionButtons.ForEach(bubble =>
             {
                 var position = bubble.RectTransform.anchoredPosition;
-                var padding = (bubble.Transform.parent.parent.GetComponent<VerticalLayoutGroup>() as LayoutGroup).padding;
+                var padding = bubble.Transform.parent.parent.GetComponent<VerticalLayoutGroup>().padding;
                 position.x = -bubble.RectTransform.rect.width / 2f - padding.left;
                 bubble.RectTransform.anchoredPosition = position;
             });
         }
         
-        private void HandleSpeechBubbleClick(IInteractable arg0)
+        private void HandleSpeechBubbleClick(IInteractable button)
         {
-            var index = _randomSuggestionBubbleMap[arg0 as SpeechBubble];
+            var index = _suggestionIndexByBubble[button as SpeechBubble];
             if (index >= 0)
             {
                 var outputData = _suggestions[index];

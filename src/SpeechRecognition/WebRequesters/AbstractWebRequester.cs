@@ -62,17 +62,15 @@ namespace ValroBex.SpeechRecognition.WebRequesters
             //Create a new request every time
             _unityWebRequest = new UnityWebRequest(_url, "POST");
             SetupWebRequestHeaders(ref _unityWebRequest);
-            var uploader = new UploadHandlerRaw(GetDataToUpload(_audioDataToRecognize));
-            _unityWebRequest.uploadHandler = uploader;
-            var downloaderHandler = new DownloadHandlerBuffer();
-            _unityWebRequest.downloadHandler = downloaderHandler;
+            _unityWebRequest.uploadHandler = new UploadHandlerRaw(GetDataToUpload(_audioDataToRecognize));
+            _unityWebRequest.downloadHandler = new DownloadHandlerBuffer();
             _unityWebRequest.timeout = 25;
 
             var request = _unityWebRequest;
-            UnityWebRequestAsyncOperation m_Operation = request.SendWebRequest();
+            UnityWebRequestAsyncOperation webRequestAsyncOperation = request.SendWebRequest();
 
             DebugHelper.Log("Abstract requester send web request");
-            m_Operation.completed += operation =>
+            webRequestAsyncOperation.completed += operation =>
             {
                 //A request replaced by a newer one was aborted: only the newer one reports
                 var isCurrent = request == _unityWebRequest;

@@ -40,12 +40,10 @@ namespace ValroBex.SpeechRecognition.WebRequesters
                 {"speechContexts", speechContexts}
             };
 
-            var data = audioDataToRecognize.ToArray();
-            var content = new JObject
+            var audioJson = new JObject
             {
-                {"content", Convert.ToBase64String(data)}
+                {"content", Convert.ToBase64String(audioDataToRecognize.ToArray())}
             };
-            var audioJson = content;
 
             var json = new JObject
             {

@@ -153,8 +153,7 @@ namespace ValroBex.SpeechRecognition
                 //If our queue has pre-threshold audio data send it to the speech request before calling recognize for the current data
                 if (_preThresholdAudioBuffer != null && _preThresholdAudioBuffer.Count > 0)
                 {
-                    List<byte[]> queueBuffer = _preThresholdAudioBuffer.ToList();
-                    byte[] allPreThresholdAudioBufferData = queueBuffer
+                    byte[] allPreThresholdAudioBufferData = _preThresholdAudioBuffer
                         .SelectMany(bytes => bytes)
                         .ToArray();
 

@@ -35,8 +35,7 @@ namespace ValroBex.SpeechRecognition.WebRequesters
         protected override string ParseSuccessResponse(string successResponse)
         {
             var resultsData = successResponse.Split("\n"[0]);
-            var text = resultsData[0];
-            return text;
+            return resultsData[0];
         }
 
         protected override Error ParseErrorResponse(string errorResponse) { return new Error(errorResponse, 0); }

@@ -7,12 +7,7 @@ namespace ValroBex.BelviFen.Analytics
 
     public static class AnalyticsHelper
     {
-        private static Lazy<Analytics> s_lazyAnalyticsImplementation = new Lazy<Analytics>(() =>
-        {
-            Analytics analytics = null;
-            analytics = new AndroidAnalytics();
-            return analytics;
-        });
+        private static Lazy<Analytics> s_lazyAnalyticsImplementation = new Lazy<Analytics>(() => new AndroidAnalytics());
 
         private static Analytics s_analyticsImplementation => s_lazyAnalyticsImplementation.Value;
 

@@ -92,7 +92,7 @@ namespace ValroBex.Core.Audio
 
         public async Task<float> CalculateOutputDuration()
         {
-            var floatResult = 0f;
+            var totalDuration = 0f;
             var outputData = _playlist.ToArray();
 
             foreach (var outputDataComponent in outputData)
@@ -109,11 +109,11 @@ namespace ValroBex.Core.Audio
 
                 if (audioClip != null)
                 {
-                    floatResult += audioClip.length;
+                    totalDuration += audioClip.length;
                 }
             }
 
-            return floatResult;
+            return totalDuration;
         }
         
         private async void Play(OutputDataComponent outputData)
@@ -157,7 +157,7 @@ namespace ValroBex.Core.Audio
                 _audioSource.Play(downloadedClip);
                 OnAudioPlayerDidStartPlayingOutputData?.Invoke(_currentPlayingOutputDataComponent);
             }
-            catch (OperationCanceledException opException)
+            catch (OperationCanceledException)
             {
                 DebugHelper.Log("Audio play from web canceled");
             }

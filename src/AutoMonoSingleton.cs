@@ -22,8 +22,8 @@ public abstract class AutoMonoSingleton<T> : ValroBex.Core.BaseMonoBehaviour, IS
                 s_instance = FindObjectOfType(typeof(T)) as T;
                 if (!s_instance)
                 {
-                    GameObject obj = new GameObject(typeof(T).Name);
-                    s_instance = obj.AddComponent<T>();
+                    GameObject instanceGameObject = new GameObject(typeof(T).Name);
+                    s_instance = instanceGameObject.AddComponent<T>();
                 }
 
                 s_instance.Awake();

@@ -43,9 +43,7 @@ namespace ValroBex.Core.ChatBot
                 {"target_lang", $"{(int) this.TargetLanguage}"}
             };
 
-            var response = await MakeRequestAsync(_requestURLStart, headers);
-
-            return response;
+            return await MakeRequestAsync(_requestURLStart, headers);
         }
 
         public async Task<ChatBotResponse> AnalyzeInputAsyncTask(string input, int itemIndex)
@@ -59,9 +57,7 @@ namespace ValroBex.Core.ChatBot
                 {"user_input", input}
             };
 
-            var response = await MakeRequestAsync(_requestURLAnalyze, headers);
-
-            return response;
+            return await MakeRequestAsync(_requestURLAnalyze, headers);
         }
 
         /// <summary>
@@ -83,9 +79,7 @@ namespace ValroBex.Core.ChatBot
             }
             catch (TaskCanceledException)
             {
-                var jsonObject = new JObject();
-
-                response = new ChatBotResponse(jsonObject, true);
+                response = new ChatBotResponse(new JObject(), true);
             }
             catch (Exception)
             {

@@ -8,12 +8,10 @@ namespace ValroBex.Core.ChatBot
     {
         public ChatBotOutput(JArray json)
         {
-            var outputs = json;
-
-            if (outputs == null)
+            if (json == null)
                 return;
 
-            foreach (var output in outputs)
+            foreach (var output in json)
             {
                 var outputObject = new ChatBotOutputComponent(output);
 

@@ -20,8 +20,7 @@ namespace ValroBex.Core.ChatBot
         public ChatBotResponse(JToken json, bool isFallback)
         {
             this.IsFallback = isFallback;
-            ChatBotOutput chatBotOutput = new ChatBotOutput(json.Value<JArray>("outputs"));
-            this.ChatBotOutput = chatBotOutput;
+            this.ChatBotOutput = new ChatBotOutput(json.Value<JArray>("outputs"));
 
             if (this.IsFallback)
             {

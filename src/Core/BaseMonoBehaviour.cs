@@ -43,7 +43,7 @@ namespace ValroBex.Core
         { }
 
         [NotNull]
-        public new List<T> GetComponentsInChildrenAndAwake<T>() where T : AbstractSceneObject
+        public List<T> GetComponentsInChildrenAndAwake<T>() where T : AbstractSceneObject
         {
             var components = GetComponentsInChildren<T>().ToList();
 
@@ -55,7 +55,7 @@ namespace ValroBex.Core
         }
 
         [CanBeNull]
-        public new T GetComponentInChildrenAndAwake<T>() where T : AbstractSceneObject
+        public T GetComponentInChildrenAndAwake<T>() where T : AbstractSceneObject
         {
             var component = GetComponentInChildren<T>();
             component?.Awake();

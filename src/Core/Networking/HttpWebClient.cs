@@ -19,9 +19,7 @@ namespace ValroBex.Core.Networking
                 throw new TaskCanceledException("The request timmed out.");
             }
 
-            string textResult = Encoding.GetString(bytes); 
-
-            return textResult;
+            return Encoding.GetString(bytes);
         }
         
         public async Task<string> GetAsyncTask(string requestURL)
@@ -34,9 +32,7 @@ namespace ValroBex.Core.Networking
                 throw new TaskCanceledException("The request timmed out.");
             }
             
-            string textResult = Encoding.GetString(bytes);
-
-            return textResult;
+            return Encoding.GetString(bytes);
         }
     }
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Interface for a general <see cref="Singleton{T}"/>
+/// Interface for the singletons, <see cref="AutoMonoSingleton{T}"/> and <see cref="ValroBex.Core.MonoSingleton{T}"/>
 /// </summary>
 public interface ISingleton
 {
